@@ -185,7 +185,7 @@ public sealed class Panel_BuyUndos : UIContainer_Fade
         FocusOnThis();
     }
 
-    public void OnGainedFocus()
+    protected override void OnGainedFocus()
     {
         if (GM.inst.IsAdAvailable())
         {
@@ -205,7 +205,7 @@ public sealed class Panel_BuyUndos : UIContainer_Fade
         Panel_Settings.inst.settingButtonnCanvasGroup.blocksRaycasts = false;
     }
 
-    public void OnLostFocus()
+    protected override void OnLostFocus()
     {
         if (showSettings)
         {

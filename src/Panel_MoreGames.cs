@@ -123,9 +123,9 @@ public sealed class Panel_MoreGames : UIContainer_Fade
             ForceGoBack();
         }
 
-        // The leaderboard is hidden only for a completed Standard hole, and only while this panel
+        // The leaderboard is hidden only for a completed Campaign hole, and only while this panel
         // is open.
-        if (LM.inst.currentGameType == GameType.Standard && LM.inst.currentHole.complete)
+        if (LM.inst.currentGameType == GameType.Campaign && LM.inst.currentHole.complete)
         {
             Panel_Leaderboard.inst.Hide(moreGamesOpen);
         }

@@ -60,7 +60,7 @@ public class UIColorPaletteSwitcher : MonoBehaviour {
     void SetColours()
     {
 		// Hole
-		if(LM.inst == null || LM.inst.state == SessionState.Hole) {
+		if(LM.inst == null || LM.inst.state == LM.LMState.Hole) {
 			for(int i = 0; i < corners.Length; i++) {
 				corners[i].color = ColorPalette.inst.current.colUIBack_Corners;
 			}

@@ -215,7 +215,7 @@ public sealed class UINextHole : UIContainer_Fade
         }
     }
 
-    public void OnGainedFocus()
+    protected override void OnGainedFocus()
     {
         LM.inst.DisableBottomButtons(false);
     }

@@ -465,7 +465,7 @@ public sealed class UIScore : UIContainer
         UpdateText_Undos();
         
         // On the main menu alpha is set directly instead of tweened.
-        if (LM.inst == null || LM.inst.state == GameState.MainMenu)
+        if (LM.inst == null || LM.inst.state == LM.LMState.MainMenu)
         {
             this.canvasHint.alpha = state ? 1f : 0f;
         }
@@ -478,7 +478,7 @@ public sealed class UIScore : UIContainer
 
     public void ShowHintButton(bool state)
     {
-        if (LM.inst == null || LM.inst.state == GameState.MainMenu)
+        if (LM.inst == null || LM.inst.state == LM.LMState.MainMenu)
         {
             this.canvasHint.alpha = state ? 1f : 0f;
         }
