@@ -1,0 +1,145 @@
+// The host: plays Unity's part. It builds the scene, steps frames at a fixed 1/60 s, passes the
+// player's input on (keys, drags, taps on the board, clicks on the UI) and reports what the player
+// would see: the Debug.Log lines (printed by the engine stand-in), the UI texts that changed and a
+// board line.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Host
+{
+    public const float Frame = 1f / 60f;
+    static Dictionary<Text, string> texts = new Dictionary<Text, string>();
+
+    public static void Start()
+    {
+        StubHost.ResetWorld();
+        StubHost.LoadLevelHandler = name => { Debug.Log("Loading scene " + name); Scene.Build(); };
+        Scene.Build();
+        Idle();
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            StubHost.Step(Frame);
+    }
+
+    public static void Wait(float seconds) => Frames(Mathf.CeilToInt(seconds / Frame));
+
+    static bool Busy()
+    {
+        LM lm = LM.inst;
+        if (lm == null)
+            return false;
+        Shape s = lm.pieceInPlay;
+        return lm.state == LM.LMState.Reset || lm.rebuildingLevel || lm.undoing || lm.isSkipping || lm.isSwitching
+            || (s != null && (s.isMoving || s.isRolling));
+    }
+
+    /// <summary>Runs frames until the game is idle: nothing rolling or building, tweens settled (at most 20 s).</summary>
+    public static void Idle()
+    {
+        Frames(40);
+        for (int i = 0; i < 1200 && Busy(); i++)
+            StubHost.Step(Frame);
+        Frames(20);
+    }
+
+    public static void Key(KeyCode k)
+    {
+        StubHost.SetKey(k, true);
+        StubHost.Step(Frame);
+        StubHost.SetKey(k, false);
+        Idle();
+    }
+
+    static Vector3 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+    public static void Drag(float dx, float dy)
+    {
+        Shape s = LM.inst.pieceInPlay;
+        Vector3 p = ScreenOf(s != null ? s._transform.position : Vector3.zero);
+        StubHost.SetMouse(p, true);
+        StubHost.Step(Frame);
+        for (int i = 1; i <= 10; i++)
+        {
+            StubHost.SetMouse(p + new Vector3(dx * i / 10f, dy * i / 10f, 0f), true);
+            StubHost.Step(Frame);
+        }
+        StubHost.SetMouse(p + new Vector3(dx, dy, 0f), false);
+        Idle();
+    }
+
+    public static GameObject Find(string name)
+    {
+        if (Scene.Clickables.TryGetValue(name, out GameObject go) && go != null)
+            return go;
+        return GameObject.Find(name) ?? Scene.Root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+    }
+
+    /// <summary>A press and release at the object's screen point (a tap on the board).</summary>
+    public static void Tap(GameObject go)
+    {
+        Vector3 p = ScreenOf(go.transform.position);
+        StubHost.SetMouse(p, true);
+        StubHost.Step(Frame);
+        StubHost.SetMouse(p, false);
+        Idle();
+    }
+
+    /// <summary>A UI press held for the given time, then released, through the input module.</summary>
+    public static void Click(GameObject go, float hold = 0f)
+    {
+        StubHost.PointerTarget = go;
+        StubHost.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), true);
+        StubHost.Step(Frame);
+        Wait(hold);
+        StubHost.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f), false);
+        StubHost.Step(Frame);
+        StubHost.PointerTarget = null;
+        Idle();
+    }
+
+    public static string Board()
+    {
+        LM lm = LM.inst;
+        if (lm == null || lm.currentHole == null)
+            return "board: no hole";
+        Shape s = lm.pieceInPlay;
+        string piece = s == null ? "none" : string.Format(CultureInfo.InvariantCulture, "({0:0.#}, {1:0.#}) up {2}",
+            s._transform.position.x, s._transform.position.z, s.currentUp);
+        SaveData d = GM.inst.saveData;
+        return string.Format("board: {0} hole {1}, piece {2}, tiles laid {3}, moves {4}, hints {5}, undos {6}{7}",
+            lm.currentGameType, lm.currentHole.hole, piece, lm.placedItemsRenderers.Count, lm.moves.Count, d.hints,
+            d.hasUnlimited ? "unlimited" : d.undoes.ToString(), lm.currentHole.complete ? ", complete" : "");
+    }
+
+    /// <summary>The UI texts whose value changed since the last call, one line each.</summary>
+    public static List<string> ChangedTexts()
+    {
+        List<string> lines = new List<string>();
+        if (Scene.Root == null)
+            return lines;
+        Dictionary<Text, string> now = new Dictionary<Text, string>();
+        foreach (Text t in Scene.Root.GetComponentsInChildren<Text>(true))
+        {
+            now[t] = t.text;
+            if (!string.IsNullOrEmpty(t.text) && (!texts.TryGetValue(t, out string old) || old != t.text) && t.gameObject.activeInHierarchy)
+                lines.Add("text " + Path(t.transform) + ": " + t.text.Replace("\n", " "));
+        }
+        texts = now;
+        return lines;
+    }
+
+    static string Path(Transform t)
+    {
+        string p = t.name;
+        for (Transform q = t.parent; q != null && q != Scene.Root.transform; q = q.parent)
+            p = q.name + "/" + p;
+        return p;
+    }
+}

@@ -1,0 +1,430 @@
+// The host's scene: builds, as Unity would load it, every object of the game's one scene under an
+// inactive root, fills the serialized references, builds the cube piece from data, wires each
+// button's click to its handler, then activates the root so Awake/OnEnable/Start run.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Scene
+{
+    public static GameObject Root;
+    static readonly Dictionary<Type, Component> singles = new Dictionary<Type, Component>();
+    static readonly HashSet<Component> filled = new HashSet<Component>();
+
+    /// <summary>Clickable objects by name, for the host's click and hold commands.</summary>
+    public static readonly Dictionary<string, GameObject> Clickables = new Dictionary<string, GameObject>();
+
+    public static GameObject Build()
+    {
+        singles.Clear();
+        filled.Clear();
+        Clickables.Clear();
+        Root = new GameObject("Scene");
+        Root.SetActive(false);
+
+        Camera cam = Add<Camera>("Main Camera");
+        cam.tag = "MainCamera";
+        cam.orthographic = true;
+        cam.orthographicSize = 8f;
+        cam.transform.position = new Vector3(0f, 20f, 0f);
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        Add<EventSystem>("EventSystem").gameObject.AddComponent<SprocketInputModule>();
+        singles[typeof(SprocketInputModule)] = Root.transform.Find("EventSystem").GetComponent<SprocketInputModule>();
+
+        ColorPalette palette = Add<ColorPalette>("ColorPalette");
+        palette.palettes = new List<Palette> { MakePalette(0.2f), MakePalette(0.6f), MakePalette(0.9f) };
+
+        foreach (Type t in new[] { typeof(GM), typeof(SM), typeof(SemitoneHandler), typeof(Purchaser), typeof(LM),
+            typeof(UIScore), typeof(UINextHole), typeof(UIDailyHole), typeof(UIGameOver), typeof(Panel_Intro),
+            typeof(Panel_Daily_Intro), typeof(Panel_Daily_Next), typeof(Panel_Daily_Complete), typeof(Panel_BuyUndos),
+            typeof(Panel_MoreGames), typeof(Panel_PleaseWait), typeof(Panel_Notification), typeof(Panel_Settings),
+            typeof(Panel_Themes), typeof(Panel_Tutorial), typeof(Panel_Leaderboard), typeof(Panel_SharePrompt),
+            typeof(Panel_FrameCounter), typeof(UIColorPaletteSwitcher), typeof(GifRecorder), typeof(UIHelpFlasher) })
+            Add(t, t.Name);
+
+        BuildLevel();
+        BuildMusic();
+        BuildPanels();
+
+        foreach (Component c in singles.Values.ToList())
+            Fill(c, 0);
+        WireButtons();
+
+        Root.SetActive(true);
+        return Root;
+    }
+
+    static T Add<T>(string name) where T : Component => (T)Add(typeof(T), name);
+
+    static Component Add(Type t, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(Root.transform, false);
+        Component c = go.AddComponent(t);
+        singles[t] = c;
+        return c;
+    }
+
+    static Palette MakePalette(float v)
+    {
+        Palette p = new Palette();
+        foreach (FieldInfo f in typeof(Palette).GetFields().Where(f => f.FieldType == typeof(Color)))
+        {
+            // Each colour of a palette differs, and each palette differs from the others.
+            float k = Math.Abs(f.Name.GetHashCode() % 100) / 100f;
+            f.SetValue(p, new Color(v, k, 1f - v * k, 1f));
+        }
+        return p;
+    }
+
+    static GameObject Child(Component parent, string name, bool active = true)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.SetActive(active);
+        return go;
+    }
+
+    /// <summary>The level's prefabs: the cube piece, ground, hint tile, bonus tile, hole, slots, markers.</summary>
+    static void BuildLevel()
+    {
+        LM lm = (LM)singles[typeof(LM)];
+        GameObject prefabs = Child(lm, "Prefabs", false);
+
+        lm.shapePrefabs = new List<Shape> { Cube(prefabs) };
+
+        GroundPiece ground = new GameObject("Ground").AddComponent<GroundPiece>();
+        ground.transform.SetParent(prefabs.transform, false);
+        ground._transform = ground.transform;
+        ground.gameObject.layer = LayerMask.NameToLayer("Ground");
+        BoxCollider gc = ground.gameObject.AddComponent<BoxCollider>();
+        gc.size = new Vector3(1f, 0.2f, 1f);
+        gc.center = new Vector3(0f, -0.1f, 0f);
+        ground.groundRenderer = ground.gameObject.AddComponent<MeshRenderer>();
+        ground.groundMaterial = new Material("Ground");
+        ground.groundMaterialComplete = new Material("Ground Complete");
+        ground.groundMesh = ground.gameObject.AddComponent<MeshFilter>();
+        ground.landMeshes = new[] { new Mesh(), new Mesh() };
+        lm.groundPrefab = ground;
+
+        HintTile hint = new GameObject("HintTile").AddComponent<HintTile>();
+        hint.transform.SetParent(prefabs.transform, false);
+        hint._transform = hint.transform;
+        GameObject visual = new GameObject("Visual");
+        visual.transform.SetParent(hint.transform, false);
+        hint.hintTransform = visual.transform;
+        hint.hintVisual = visual.AddComponent<MeshRenderer>();
+        hint.hintVisual.material = new Material("Hint");
+        visual.SetActive(false);
+        lm.hintTilePrefab = hint;
+
+        BonusPointsTile bonus = new GameObject("BonusTile").AddComponent<BonusPointsTile>();
+        bonus.transform.SetParent(prefabs.transform, false);
+        lm.bonusTilePrefab = bonus;
+
+        Hole hole = new GameObject("Hole").AddComponent<Hole>();
+        hole.transform.SetParent(prefabs.transform, false);
+        hole._transform = hole.transform;
+        hole.root = hole.gameObject;
+        hole.startPosition = Tile(hole, "Start");
+        hole.endPosition = Tile(hole, "End");
+        lm.holePrefab = hole;
+
+        GameObject marker = new GameObject("Possible Move");
+        marker.transform.SetParent(lm.transform, false);
+        marker.AddComponent<MeshRenderer>().material = new Material("Possible Move");
+        marker.SetActive(false);
+        lm.possibleMoves = new List<Transform> { marker.transform };
+
+        GameObject slots = Child(lm, "Slots");
+        lm.paletteSlots = new Slot[3];
+        lm.hintSlotNumbers = new UIHintNumber[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Slot s = Child(slots.GetComponent<Transform>(), "Slot " + (i + 1)).AddComponent<Slot>();
+            s.transform.position = new Vector3(-3f + 3f * i, 0f, -6f);
+            lm.paletteSlots[i] = s;
+            UIHintNumber n = Child(s, "Hint Number").AddComponent<UIHintNumber>();
+            n.back = n.gameObject.AddComponent<MeshRenderer>();
+            n.back.material = new Material("Hint Number");
+            n.number = n.gameObject.AddComponent<TextMesh>();
+            lm.hintSlotNumbers[i] = n;
+        }
+
+        lm.worldPivot = Child(lm, "World Pivot").transform;
+        lm.groundMask = LayerMask.GetMask("Ground");
+        lm.recorder2 = (GifRecorder)singles[typeof(GifRecorder)];
+    }
+
+    static Transform Tile(Component parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        go.AddComponent<MeshRenderer>().material = new Material(name);
+        return go.transform;
+    }
+
+    static readonly (FaceType face, Vector3 dir)[] Faces =
+    {
+        (FaceType.Top, Vector3.up), (FaceType.Bottom, Vector3.down), (FaceType.Forward, Vector3.forward),
+        (FaceType.Back, Vector3.back), (FaceType.Right, Vector3.right), (FaceType.Left, Vector3.left),
+    };
+
+    /// <summary>
+    /// The cube piece from data: six sides, each with its outer tile (detach face) lying on the
+    /// face, its inner face (reverse face, forward pointing into the piece) and its placement point.
+    /// </summary>
+    static Shape Cube(GameObject parent)
+    {
+        GameObject go = new GameObject("Cube");
+        go.transform.SetParent(parent.transform, false);
+        Shape s = go.AddComponent<Shape>();
+        s._transform = go.transform;
+        s._collider = go.AddComponent<BoxCollider>();
+        s._collider.size = Vector3.one;
+        s.paletteCollider = s._collider;
+        s.internalFacesRoot = new GameObject("Inner").transform;
+        s.internalFacesRoot.SetParent(go.transform, false);
+        s.externalFacesRoot = new GameObject("Outer").transform;
+        s.externalFacesRoot.SetParent(go.transform, false);
+        s.internalMaterial = new Material("Piece Inner");
+        s.externalMaterial = new Material("Piece Outer");
+        s.shapeType = default;
+        s.minimumHole = 1;
+        List<Side> sides = new List<Side>();
+        foreach ((FaceType face, Vector3 dir) in Faces)
+        {
+            Side side = new Side { face = face, attached = true };
+            GameObject tile = new GameObject("Tile " + face);
+            tile.transform.SetParent(s.externalFacesRoot, false);
+            tile.transform.localPosition = dir * 0.5f;
+            tile.AddComponent<MeshRenderer>().material = s.externalMaterial;
+            GameObject inner = new GameObject("Inner " + face);
+            inner.transform.SetParent(s.internalFacesRoot, false);
+            inner.transform.localPosition = dir * 0.5f;
+            inner.transform.localRotation = Quaternion.LookRotation(-dir, dir == Vector3.up || dir == Vector3.down ? Vector3.forward : Vector3.up);
+            inner.AddComponent<MeshRenderer>().material = s.internalMaterial;
+            GameObject place = new GameObject("Place " + face);
+            place.transform.SetParent(go.transform, false);
+            place.transform.localPosition = dir * 0.5f;
+            side.detachFaces = new List<Transform> { tile.transform };
+            side.reverseFaces = new List<Transform> { inner.transform };
+            side.placement = new List<Transform> { place.transform };
+            sides.Add(side);
+        }
+        s.sides = sides.ToArray();
+        s.unfoldSequences = new List<ShapeUnfoldSequence>
+        {
+            Sequence(ShapeMoveDirection.Forward, ShapeMoveDirection.Forward, ShapeMoveDirection.Right, ShapeMoveDirection.Forward),
+            Sequence(ShapeMoveDirection.Right, ShapeMoveDirection.Forward, ShapeMoveDirection.Forward, ShapeMoveDirection.Left),
+            Sequence(ShapeMoveDirection.Forward, ShapeMoveDirection.Left, ShapeMoveDirection.Forward, ShapeMoveDirection.Forward),
+        };
+        return s;
+    }
+
+    static ShapeUnfoldSequence Sequence(params ShapeMoveDirection[] moves)
+    {
+        return new ShapeUnfoldSequence { moves = moves.ToList() };
+    }
+
+    static void BuildMusic()
+    {
+        SM sm = (SM)singles[typeof(SM)];
+        sm.campaignMusic = Group(sm, "Music Campaign");
+        sm.dailyMusic = Group(sm, "Music Daily");
+    }
+
+    static GroupTransitionPlayer Group(Component parent, string name)
+    {
+        GameObject go = Child(parent, name);
+        GroupTransitionPlayer g = go.AddComponent<GroupTransitionPlayer>();
+        SemitoneVariationPlayer[] players = new SemitoneVariationPlayer[2];
+        for (int i = 0; i < players.Length; i++)
+        {
+            players[i] = Child(g, name + " " + i).AddComponent<SemitoneVariationPlayer>();
+            Fill(players[i], 1);
+        }
+        Set(g, "_semitonePlayers", players);
+        Set(g, "_onTransitionStopNewSemitones", true);
+        Set(g, "_fadeOutTime", 1f);
+        Set(g, "_fadeInAfter", 0.5f);
+        Set(g, "_fadeInTime", 1f);
+        return g;
+    }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
+    }
+
+    static void BuildPanels()
+    {
+        Panel_Themes themes = (Panel_Themes)singles[typeof(Panel_Themes)];
+        themes.themeHoleUnlocks = new[] { 0, 5, 10 };
+        themes.buttons = new UIThemeButton[3];
+        for (int i = 0; i < 3; i++)
+        {
+            themes.buttons[i] = Child(themes, "Theme " + i).AddComponent<UIThemeButton>();
+            Fill(themes.buttons[i], 1);
+            int index = i;
+            themes.buttons[i].key.click.AddListener(() => themes.OnClicked_Theme(index));
+            Clickables["Theme " + i] = themes.buttons[i].key.gameObject;
+        }
+
+        Panel_Leaderboard board = (Panel_Leaderboard)singles[typeof(Panel_Leaderboard)];
+        GameObject rowGo = Child(board, "Row Prefab", false);
+        board.rowPrefab = rowGo.AddComponent<UILeaderboardScore>();
+        Fill(board.rowPrefab, 1);
+
+        Panel_Daily_Complete daily = (Panel_Daily_Complete)singles[typeof(Panel_Daily_Complete)];
+        daily.rewards = Child(daily, "Rewards").AddComponent<UIHintRewards>();
+        daily.rewards.rewardItems = new UIHintRewards_Item[5];
+        for (int i = 0; i < 5; i++)
+        {
+            daily.rewards.rewardItems[i] = Child(daily.rewards, "Reward " + i).AddComponent<UIHintRewards_Item>();
+            Fill(daily.rewards.rewardItems[i], 1);
+        }
+        Fill(daily.rewards, 1);
+
+        Panel_SharePrompt share = (Panel_SharePrompt)singles[typeof(Panel_SharePrompt)];
+        Fill(share, 0);
+        Child(share.root.GetComponent<Transform>(), "Preview").AddComponent<UIPreviewGIF>().preview = null;
+    }
+
+    static readonly Type[] Leaves = { typeof(UnityEngine.Object) };
+
+    /// <summary>
+    /// Fills each empty serialized reference of c the way a scene would: a manager type with its
+    /// one instance, anything else with a new child object holding that component (filled in turn).
+    /// </summary>
+    public static void Fill(Component c, int depth)
+    {
+        if (c == null || !filled.Add(c))
+            return;
+        for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+        {
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
+                    continue;
+                if (f.GetCustomAttribute<NonSerializedAttribute>() != null)
+                    continue;
+                object v = f.GetValue(c);
+                Type ft = f.FieldType;
+                if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+                {
+                    if (v != null && ((Array)v).Length > 0)
+                        continue;
+                    Array a = Array.CreateInstance(ft.GetElementType(), 4);
+                    for (int i = 0; i < a.Length; i++)
+                        a.SetValue(Make(c, ft.GetElementType(), f.Name + " " + i, depth), i);
+                    f.SetValue(c, a);
+                }
+                else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
+                {
+                    if (v is UnityEngine.Object o && o != null)
+                        continue;
+                    f.SetValue(c, Make(c, ft, f.Name, depth));
+                }
+            }
+        }
+    }
+
+    static object Make(Component owner, Type t, string name, int depth)
+    {
+        if (singles.TryGetValue(t, out Component single))
+            return single;
+        if (t == typeof(Camera))
+            return singles[typeof(Camera)];
+        if (t == typeof(Material))
+            return new Material(owner.name + "." + name);
+        if (t == typeof(Mesh))
+            return new Mesh();
+        if (t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(Texture))
+            return new Texture2D(4, 4);
+        if (t == typeof(AudioClip))
+            return new AudioClip(owner.name + "." + name);
+        if (t == typeof(Font))
+            return new Font();
+        if (t == typeof(GameObject))
+            return Child(owner, name);
+        if (!typeof(Component).IsAssignableFrom(t))
+            return null;
+        if (depth > 3 || typeof(UIContainer).IsAssignableFrom(t) && t != typeof(UIContainer))
+            return null;
+        GameObject go = Child(owner, name);
+        if (t == typeof(Transform))
+            return go.transform;
+        Type make = t == typeof(Collider) ? typeof(BoxCollider) : t == typeof(Renderer) ? typeof(MeshRenderer)
+            : t == typeof(Graphic) ? typeof(Image) : t;
+        Component c = go.GetComponent(make) ?? go.AddComponent(make);
+        if (c is Renderer r)
+            r.material = new Material(owner.name + "." + name);
+        if (c is MonoBehaviour)
+            Fill(c, depth + 1);
+        return c;
+    }
+
+    /// <summary>
+    /// Every button of the scene: each OnClicked* / Toggle handler of a panel gets a key, and the
+    /// keys the panels hold are wired to what they stand for.
+    /// </summary>
+    static void WireButtons()
+    {
+        LM lm = (LM)singles[typeof(LM)];
+        UIScore score = (UIScore)singles[typeof(UIScore)];
+        UINextHole next = (UINextHole)singles[typeof(UINextHole)];
+        Panel_BuyUndos shop = (Panel_BuyUndos)singles[typeof(Panel_BuyUndos)];
+        Panel_MoreGames more = (Panel_MoreGames)singles[typeof(Panel_MoreGames)];
+
+        Key(next.buttonNext, "Next", lm.NextHole);
+        Key(next.buttonReplay, "Replay", lm.ReplayHole);
+        Key(next.buttonShare, "Share", next.OnClickedShare);
+        Key(next.buttonLeaderboard, "Leaderboard", next.OnClickedLeaderboard);
+        Key(shop.watchAdUndoKey, "Shop Ad Undos", shop.OnClicked_WatchAd);
+        Key(shop.watchAdHintsKey, "Shop Ad Hints", shop.OnClicked_WatchAd_Hints);
+        Key(shop.keyBuyBoost, "Shop Buy Boost", shop.OnClicked_BuyUndoConsumable);
+        Key(shop.keyBuyUnlimited, "Shop Buy Unlimited", shop.OnClicked_BuyUnlimited);
+        Key(more.settingsButtonKey, "More Games", more.OnClickedSettings);
+
+        Key(NewKey(score.canvasHint, "Hint"), "Hint", lm.OnClicked_Hint);
+        Key(NewKey(score.canvasSkip, "Skip"), "Skip", shop.OnClicked_WatchAd_Skip);
+        GameObject undo = Child(score.canvasUndo, "Undo");
+        UILongPressButton press = undo.AddComponent<UILongPressButton>();
+        press.onClick.AddListener(lm.OnClicked_Undo);
+        Clickables["Undo"] = undo;
+
+        foreach (Component c in singles.Values.ToList())
+        {
+            foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+            {
+                if (m.GetParameters().Length > 0 || !(m.Name.StartsWith("OnClicked") || m.Name == "Toggle" && m.GetParameters().Length == 0))
+                    continue;
+                string name = c.GetType().Name + "." + m.Name;
+                if (Clickables.ContainsKey(name))
+                    continue;
+                // A panel's own buttons sit under its root, so they are only clickable while it shows.
+                Component parent = c is UIContainer_Fade f && f.root != null && !Openers.Contains(name) ? f.root.transform : c;
+                Key(NewKey(parent, name), name, () => m.Invoke(c, null));
+            }
+        }
+    }
+
+    static readonly HashSet<string> Openers = new HashSet<string> { "Panel_Settings.OnClicked_Settings", "Panel_MoreGames.OnClickedSettings" };
+
+    static UIKey NewKey(Component parent, string name)
+    {
+        return Child(parent, name).AddComponent<UIKey>();
+    }
+
+    static void Key(UIKey key, string name, UnityEngine.Events.UnityAction action)
+    {
+        key.click.AddListener(action);
+        key.gameObject.name = name;
+        Clickables[name] = key.gameObject;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What Purchaser answers a purchase with.
+/// </summary>
+public enum IAPResults
+{
+    Success,
+    Failed
+}

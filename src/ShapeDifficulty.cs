@@ -1,0 +1,6 @@
+public enum ShapeDifficulty
+{
+    Easy,
+    Medium,
+    Hard
+}
