@@ -82,9 +82,10 @@ public static class Host
     }
 
     /// <summary>A press and release at the object's screen point (a tap on the board).</summary>
-    public static void Tap(GameObject go)
+    public static void Tap(GameObject go) => TapScreen(ScreenOf(go.transform.position));
+
+    public static void TapScreen(Vector3 p)
     {
-        Vector3 p = ScreenOf(go.transform.position);
         StubHost.SetMouse(p, true);
         StubHost.Step(Frame);
         StubHost.SetMouse(p, false);

@@ -56,9 +56,11 @@ public static class Program
                 float hold = w[0] == "hold" ? F(w[w.Length - 1]) : 0f;
                 string name = w[0] == "hold" ? string.Join(" ", w, 1, w.Length - 2) : arg;
                 GameObject go = Host.Find(name);
-                if (go == null)
+                if (w[0] == "tap" && w.Length == 1)
+                    Host.TapScreen(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
+                else if (go == null)
                     throw new ArgumentException("no object named " + name);
-                if (w[0] == "tap")
+                else if (w[0] == "tap")
                     Host.Tap(go);
                 else
                     Host.Click(go, hold);

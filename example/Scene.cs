@@ -54,6 +54,10 @@ public static class Scene
         foreach (Component c in singles.Values.ToList())
             Fill(c, 0);
         WireButtons();
+        // Panels start hidden; they show their root when opened.
+        foreach (Component c in singles.Values)
+            if (c.GetType().GetField("root")?.GetValue(c) is GameObject root)
+                root.SetActive(false);
 
         Root.SetActive(true);
         return Root;
@@ -68,6 +72,13 @@ public static class Scene
         Component c = go.AddComponent(t);
         singles[t] = c;
         return c;
+    }
+
+    static Material Mat(string name)
+    {
+        Material m = new Material(Shader.Find("Standard"));
+        m.name = name;
+        return m;
     }
 
     static Palette MakePalette(float v)
@@ -98,37 +109,33 @@ public static class Scene
 
         lm.shapePrefabs = new List<Shape> { Cube(prefabs) };
 
-        GroundPiece ground = new GameObject("Ground").AddComponent<GroundPiece>();
-        ground.transform.SetParent(prefabs.transform, false);
+        GroundPiece ground = Child(prefabs.transform, "Ground").AddComponent<GroundPiece>();
         ground._transform = ground.transform;
         ground.gameObject.layer = LayerMask.NameToLayer("Ground");
         BoxCollider gc = ground.gameObject.AddComponent<BoxCollider>();
         gc.size = new Vector3(1f, 0.2f, 1f);
         gc.center = new Vector3(0f, -0.1f, 0f);
         ground.groundRenderer = ground.gameObject.AddComponent<MeshRenderer>();
-        ground.groundMaterial = new Material("Ground");
-        ground.groundMaterialComplete = new Material("Ground Complete");
+        ground.groundMaterial = Mat("Ground");
+        ground.groundMaterialComplete = Mat("Ground Complete");
         ground.groundMesh = ground.gameObject.AddComponent<MeshFilter>();
         ground.landMeshes = new[] { new Mesh(), new Mesh() };
         lm.groundPrefab = ground;
 
-        HintTile hint = new GameObject("HintTile").AddComponent<HintTile>();
-        hint.transform.SetParent(prefabs.transform, false);
+        HintTile hint = Child(prefabs.transform, "HintTile").AddComponent<HintTile>();
         hint._transform = hint.transform;
         GameObject visual = new GameObject("Visual");
         visual.transform.SetParent(hint.transform, false);
         hint.hintTransform = visual.transform;
         hint.hintVisual = visual.AddComponent<MeshRenderer>();
-        hint.hintVisual.material = new Material("Hint");
+        hint.hintVisual.material = Mat("Hint");
         visual.SetActive(false);
         lm.hintTilePrefab = hint;
 
-        BonusPointsTile bonus = new GameObject("BonusTile").AddComponent<BonusPointsTile>();
-        bonus.transform.SetParent(prefabs.transform, false);
+        BonusPointsTile bonus = Child(prefabs.transform, "BonusTile").AddComponent<BonusPointsTile>();
         lm.bonusTilePrefab = bonus;
 
-        Hole hole = new GameObject("Hole").AddComponent<Hole>();
-        hole.transform.SetParent(prefabs.transform, false);
+        Hole hole = Child(prefabs.transform, "Hole").AddComponent<Hole>();
         hole._transform = hole.transform;
         hole.root = hole.gameObject;
         hole.startPosition = Tile(hole, "Start");
@@ -137,7 +144,7 @@ public static class Scene
 
         GameObject marker = new GameObject("Possible Move");
         marker.transform.SetParent(lm.transform, false);
-        marker.AddComponent<MeshRenderer>().material = new Material("Possible Move");
+        marker.AddComponent<MeshRenderer>().material = Mat("Possible Move");
         marker.SetActive(false);
         lm.possibleMoves = new List<Transform> { marker.transform };
 
@@ -151,7 +158,7 @@ public static class Scene
             lm.paletteSlots[i] = s;
             UIHintNumber n = Child(s, "Hint Number").AddComponent<UIHintNumber>();
             n.back = n.gameObject.AddComponent<MeshRenderer>();
-            n.back.material = new Material("Hint Number");
+            n.back.material = Mat("Hint Number");
             n.number = n.gameObject.AddComponent<TextMesh>();
             lm.hintSlotNumbers[i] = n;
         }
@@ -164,7 +171,7 @@ public static class Scene
     static Transform Tile(Component parent, string name)
     {
         GameObject go = Child(parent, name);
-        go.AddComponent<MeshRenderer>().material = new Material(name);
+        go.AddComponent<MeshRenderer>().material = Mat(name);
         return go.transform;
     }
 
@@ -191,8 +198,8 @@ public static class Scene
         s.internalFacesRoot.SetParent(go.transform, false);
         s.externalFacesRoot = new GameObject("Outer").transform;
         s.externalFacesRoot.SetParent(go.transform, false);
-        s.internalMaterial = new Material("Piece Inner");
-        s.externalMaterial = new Material("Piece Outer");
+        s.internalMaterial = Mat("Piece Inner");
+        s.externalMaterial = Mat("Piece Outer");
         s.shapeType = default;
         s.minimumHole = 1;
         List<Side> sides = new List<Side>();
@@ -292,10 +299,11 @@ public static class Scene
 
         Panel_SharePrompt share = (Panel_SharePrompt)singles[typeof(Panel_SharePrompt)];
         Fill(share, 0);
-        Child(share.root.GetComponent<Transform>(), "Preview").AddComponent<UIPreviewGIF>().preview = null;
+        Fill(Child(share.root.GetComponent<Transform>(), "Preview").AddComponent<UIPreviewGIF>(), 1);
     }
 
-    static readonly Type[] Leaves = { typeof(UnityEngine.Object) };
+    static readonly HashSet<Type> Board = new HashSet<Type> { typeof(Shape), typeof(Hole), typeof(Slot), typeof(GroundPiece),
+        typeof(HintTile), typeof(BonusPointsTile), typeof(Obstacle) };
 
     /// <summary>
     /// Fills each empty serialized reference of c the way a scene would: a manager type with its
@@ -341,29 +349,32 @@ public static class Scene
         if (t == typeof(Camera))
             return singles[typeof(Camera)];
         if (t == typeof(Material))
-            return new Material(owner.name + "." + name);
+            return Mat(owner.name + "." + name);
         if (t == typeof(Mesh))
             return new Mesh();
-        if (t == typeof(Sprite) || t == typeof(Texture2D) || t == typeof(Texture))
+        if (t == typeof(Sprite))
+            return Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        if (t == typeof(Texture2D) || t == typeof(Texture))
             return new Texture2D(4, 4);
         if (t == typeof(AudioClip))
-            return new AudioClip(owner.name + "." + name);
+            return AudioClip.Create(owner.name + "." + name, 44100, 1, 44100, false);
         if (t == typeof(Font))
-            return new Font();
+            return new Font(name);
         if (t == typeof(GameObject))
             return Child(owner, name);
         if (!typeof(Component).IsAssignableFrom(t))
             return null;
-        if (depth > 3 || typeof(UIContainer).IsAssignableFrom(t) && t != typeof(UIContainer))
+        // Board objects and panels are made by the game or the scene itself, never as filler.
+        if (depth > 3 || typeof(UIContainer).IsAssignableFrom(t) && t != typeof(UIContainer) || Board.Contains(t))
             return null;
         GameObject go = Child(owner, name);
         if (t == typeof(Transform))
             return go.transform;
         Type make = t == typeof(Collider) ? typeof(BoxCollider) : t == typeof(Renderer) ? typeof(MeshRenderer)
             : t == typeof(Graphic) ? typeof(Image) : t;
-        Component c = go.GetComponent(make) ?? go.AddComponent(make);
+        Component c = go.AddComponent(make);
         if (c is Renderer r)
-            r.material = new Material(owner.name + "." + name);
+            r.material = Mat(owner.name + "." + name);
         if (c is MonoBehaviour)
             Fill(c, depth + 1);
         return c;

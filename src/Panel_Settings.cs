@@ -2,8 +2,9 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Settings panel, opened and closed by the settings button. While it is open the campaign/daily
-/// button is hidden; closing shows it again in the state of the game type being played.
+/// Settings panel, opened and closed by the settings button. Its campaign/daily button shows the
+/// game type played (UIScore keeps it current while the panel is closed) and is hidden until the
+/// daily unlocks.
 /// </summary>
 public sealed class Panel_Settings : UIContainer_Fade
 {
@@ -37,27 +38,20 @@ public sealed class Panel_Settings : UIContainer_Fade
         }
     }
 
-    CampaignButtonVisualState PlayedState()
-    {
-        if (!LM.inst.CanShowDaily)
-            return CampaignButtonVisualState.None;
-        return LM.inst.currentGameType == GameType.Daily ? CampaignButtonVisualState.Daily : CampaignButtonVisualState.Campaign;
-    }
-
     public void OnClicked_Settings()
     {
         if (!settingsOpen)
         {
             settingsOpen = true;
             FocusOnThis();
-            SetCampaignButtonState(CampaignButtonVisualState.None, true);
             SM.inst.PlaySFX(SFXType.UI_SETTINGS_OPEN);
         }
         else
         {
             settingsOpen = false;
+            if (Panel_Themes.inst.root.activeSelf)
+                Panel_Themes.inst.Close();
             ForceGoBack();
-            SetCampaignButtonState(PlayedState(), true);
             SM.inst.PlaySFX(SFXType.UI_SETTINGS_CLOSE);
         }
     }

@@ -5,6 +5,5 @@ using UnityEngine;
 /// </summary>
 public class Slot : MonoBehaviour
 {
-    public int index;
     public Shape shape;
 }

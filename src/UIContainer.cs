@@ -10,6 +10,7 @@ public class UIContainer : MonoBehaviour
 {
     public static UIContainer focused;
     static readonly List<UIContainer> previous = new List<UIContainer>();
+    bool leaving;
 
     public void FocusOnThis()
     {
@@ -41,15 +42,27 @@ public class UIContainer : MonoBehaviour
 
     void GoBack()
     {
-        previous.Remove(this);
-        if (focused != this)
-        {
-            OnSelectStateChanged(false);
+        // A hook that goes back again while this one runs (e.g. OnLostFocus) is ignored.
+        if (leaving)
             return;
+        leaving = true;
+        previous.Remove(this);
+        bool wasFocused = focused == this;
+        try
+        {
+            if (wasFocused)
+            {
+                focused = null;
+                OnLostFocus();
+            }
+            OnSelectStateChanged(false);
         }
-        focused = null;
-        OnLostFocus();
-        OnSelectStateChanged(false);
+        finally
+        {
+            leaving = false;
+        }
+        if (!wasFocused)
+            return;
         // Destroyed containers compare equal to null and are skipped.
         while (previous.Count > 0)
         {
