@@ -36,7 +36,8 @@ public static class Host
         if (lm == null)
             return false;
         Shape s = lm.pieceInPlay;
-        return lm.state == LM.LMState.Reset || lm.rebuildingLevel || lm.undoing || lm.isSkipping || lm.isSwitching
+        // The hole is built once the intro (if any) has closed.
+        return lm.state == LM.LMState.MainMenu && !Panel_Intro.inst.isOpen || lm.state == LM.LMState.Reset || lm.rebuildingLevel || lm.undoing || lm.isSkipping || lm.isSwitching
             || (s != null && (s.isMoving || s.isRolling));
     }
 

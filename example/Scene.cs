@@ -243,6 +243,7 @@ public static class Scene
         SM sm = (SM)singles[typeof(SM)];
         sm.campaignMusic = Group(sm, "Music Campaign");
         sm.dailyMusic = Group(sm, "Music Daily");
+        sm.sfxClips = Enum.GetNames(typeof(SFXType)).Select(n => AudioClip.Create(n, 44100, 1, 44100, false)).ToArray();
     }
 
     static GroupTransitionPlayer Group(Component parent, string name)
@@ -283,6 +284,9 @@ public static class Scene
         }
 
         Panel_Leaderboard board = (Panel_Leaderboard)singles[typeof(Panel_Leaderboard)];
+        board.root = Child(board, "root");
+        board.canvasGroup = board.root.AddComponent<CanvasGroup>();
+        board.rowRoot = Child(board.root.transform, "Rows").AddComponent<RectTransform>();
         GameObject rowGo = Child(board, "Row Prefab", false);
         board.rowPrefab = rowGo.AddComponent<UILeaderboardScore>();
         Fill(board.rowPrefab, 1);
@@ -420,6 +424,8 @@ public static class Scene
                     continue;
                 // A panel's own buttons sit under its root, so they are only clickable while it shows.
                 Component parent = c is UIContainer_Fade f && f.root != null && !Openers.Contains(name) ? f.root.transform : c;
+                if (name == "Panel_Settings.OnClicked_CampaignDaily")
+                    parent = ((Panel_Settings)c).campaignButtonCanvasGroup;
                 Key(NewKey(parent, name), name, () => m.Invoke(c, null));
             }
         }

@@ -422,6 +422,9 @@ public class LM : MonoBehaviour
         return true;
     }
 
+    /// <summary>
+    /// Hides the hint markers at once, or fades them out (fade).
+    /// </summary>
     public void ResetPossibleMoves(bool fade)
     {
         if (fade)
@@ -724,6 +727,7 @@ public class LM : MonoBehaviour
         {
             undoing = true;
             if (showingPieces) ShowPalette(false);
+            Panel_Tutorial.inst.ShowTutoral_Hole2_End(false, null);
             s.UndoRotate(m.pivot, m.amount, m.direction, m.face);
             s.unfolds = Mathf.Max(0, s.unfolds - 1);
         }
@@ -790,7 +794,7 @@ public class LM : MonoBehaviour
     {
         if (currentHole == null || currentHole.complete) return;
         CompleteHole();
-        SetPossibleMoveState(MoveColorState.FadeDown);
+        ResetPossibleMoves(true);
         // Also shows the more-games button beside the results.
         ShowPalette(false);
         Panel_Tutorial.inst.ShowTutoral_Hole2_End(false, null);
