@@ -37,7 +37,7 @@ public static class Host
             return false;
         Shape s = lm.pieceInPlay;
         // The hole is built once the intro (if any) has closed.
-        return lm.state == LM.LMState.MainMenu && !Panel_Intro.inst.isOpen || lm.state == LM.LMState.Reset || lm.rebuildingLevel || lm.undoing || lm.isSkipping || lm.isSwitching
+        return lm.state == LM.LMState.MainMenu && !(Panel_Intro.inst.isOpen && GM.inst.saveData.showIntro) || lm.state == LM.LMState.Reset || lm.rebuildingLevel || lm.undoing || lm.isSkipping || lm.isSwitching
             || (s != null && (s.isMoving || s.isRolling));
     }
 

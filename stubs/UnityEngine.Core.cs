@@ -37,10 +37,13 @@ public class Object
     // Destroyed at the end of the frame (or after t seconds).
     public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.destroyQueue.Add((obj, Time.t + t)); }
     public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
+    // Kept by Application.LoadLevel (a root object only, as in Unity).
     public static void DontDestroyOnLoad(Object target)
-    {   // Application.LoadLevel here destroys every object (see StubHost), so only Unity's check remains.
-        Transform t = target is GameObject g ? g.transform : (target as Component)?.transform;
-        if (t != null && t.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+    {
+        GameObject g = target as GameObject ?? (target as Component)?.gameObject;
+        if (g == null) return;
+        if (g.tr.par != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+        else g.keep = true;
     }
     public static T FindObjectOfType<T>() where T : Object { foreach (T o in Engine.Find(typeof(T))) return o; return null; }
 }
@@ -49,7 +52,7 @@ public sealed class GameObject : Object
 {
     [NoClone] internal List<Component> comps = new();
     [NoClone] internal Transform tr;
-    [NoClone] internal bool aih, dying;
+    [NoClone] internal bool aih, dying, keep;
     internal bool active = true;
     public int layer;
     public string tag = "Untagged";
@@ -144,7 +147,6 @@ public class Transform : Component, IEnumerable
     public Vector3 right => rotation * Vector3.right;
     public Vector3 up => rotation * Vector3.up;
     public Transform parent { get => par; set => SetParent(value, true); }
-    public Transform root => par == null ? this : par.root;
     public int childCount => kids.Count;
     public Transform GetChild(int index) => kids[index];
     public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
@@ -161,7 +163,6 @@ public class Transform : Component, IEnumerable
         Vector3 v = Quaternion.Inverse(lr) * (p - lp);
         return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
     }
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
     public void Rotate(Vector3 eulers) => lr = Norm(lr * Quaternion.Euler(eulers));
     // Turns position and rotation by angle degrees about the (normalised) axis through point.
     public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -273,7 +274,7 @@ public static class Time
 // The stand-in's own hooks for the host program (not Unity API).
 public static class StubHost
 {
-    // Called by Application.LoadLevel after every object was destroyed; the host rebuilds that scene.
+    // Called by Application.LoadLevel once the objects (all but DontDestroyOnLoad ones) were destroyed: the host rebuilds the scene.
     public static Action<string> LoadLevelHandler;
     // The UI object under the pointer, reported by EventSystem.RaycastAll.
     public static GameObject PointerTarget;
@@ -388,7 +389,7 @@ static class Engine
         if (pendingLevel != null)
         {
             string level = pendingLevel; pendingLevel = null;
-            foreach (GameObject g in all.ToArray()) if (g.tr.par == null) DestroyNow(g);
+            foreach (GameObject g in all.ToArray()) if (g.tr.par == null && !g.keep) DestroyNow(g);
             all.RemoveAll(g => g.destroyed);
             StubHost.LoadLevelHandler?.Invoke(level);
         }
@@ -597,7 +598,7 @@ public static class Application
         }
     }
     public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
-    // At the end of the frame every object is destroyed, then StubHost.LoadLevelHandler(name) rebuilds the scene.
+    // At the end of the frame the objects (but DontDestroyOnLoad ones) are destroyed, then StubHost.LoadLevelHandler(name) rebuilds the scene.
     public static void LoadLevel(string name) => Engine.pendingLevel = name;
 }
 

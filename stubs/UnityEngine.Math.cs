@@ -160,10 +160,11 @@ public struct Color
     public static Color operator -(Color x, Color y) => new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a);
     public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
     public static bool operator ==(Color x, Color y) { Color d = x - y; return d.r * d.r + d.g * d.g + d.b * d.b + d.a * d.a < 9.99999944E-11f; }
+    public static bool operator !=(Color x, Color y) => !(x == y);
+    public override bool Equals(object o) => o is Color c && this == c;
+    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
     public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
-    public override bool Equals(object o) => o is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
-    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
     public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
 }
 
@@ -198,7 +199,6 @@ public static class Mathf
     public static float Min(float a, float b) => Math.Min(a, b);
     public static int Min(int a, int b) => Math.Min(a, b);
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 }
 
