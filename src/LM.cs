@@ -131,7 +131,7 @@ public class LM : MonoBehaviour
         SaveData sd = GM.inst.saveData;
         int number = sd.hole;
         DateTime today = DateTime.Today;
-        SeedRandom rnd = new SeedRandom(daily ? today.Year * 10000 + today.Month * 100 + today.Day : number);
+        SeedRandom rnd = new SeedRandom(daily ? DailySeed(today) : number);
 
         Hole h = holePrefab != null ? Instantiate(holePrefab) : new GameObject("Hole").AddComponent<Hole>();
         h.gameObject.SetActive(true);
@@ -283,6 +283,12 @@ public class LM : MonoBehaviour
         SetMoves();
         UIScore.inst.SetIcon();
         UIScore.inst.UpdateScore();
+    }
+
+    /// <summary>The daily's seed: the same all day, another the next.</summary>
+    public static int DailySeed(DateTime day)
+    {
+        return day.Year * 10000 + day.Month * 100 + day.Day;
     }
 
     T Spawn<T>(T prefab, Vector3 pos, Hole h) where T : Component

@@ -25,7 +25,7 @@ namespace UnityEngine
         public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : name == "_Color" ? Color.white : Color.clear;
     }
 
-    // Materials are shared: reading <c>material</c> gives the same object as <c>sharedMaterial</c>.
+    // Materials are shared: reading material gives the sharedMaterial object itself, no copy.
     public class Renderer : Component
     {
         public bool enabled = true;
@@ -55,8 +55,8 @@ namespace UnityEngine
         public Texture2D(int width, int height) { w = width; h = height; px = new Color32[w * h]; }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) px[y * w + x] = color; }
         public Color32[] GetPixels32() => (Color32[])px.Clone();
-        /// <summary>Copies the source rect of the active render texture (or the main camera's screen)
-        /// to (destX, destY); both hold their camera's background colour.</summary>
+        // Copies the source rect of the active render texture (or the main camera's screen)
+        // to (destX, destY); both hold their camera's background colour.
         public void ReadPixels(Rect source, int destX, int destY)
         {
             Color32 c = RenderTexture.active != null ? RenderTexture.active.content : Camera.main != null ? (Color32)Camera.main.backgroundColor : new Color32(0, 0, 0, 255);
@@ -98,7 +98,7 @@ namespace UnityEngine
             => new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
     }
 
-    // Plays nothing; records every clip it was asked to play in <c>played</c>.
+    // Plays nothing; records every clip it was asked to play in played.
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -116,7 +116,7 @@ namespace UnityEngine
         void OnDisable() => playing = false;
     }
 
-    // Counts the particles asked for in <c>emitted</c>.
+    // Counts the particles asked for in emitted.
     public sealed class ParticleSystem : Component
     {
         public Color startColor = Color.white;

@@ -544,8 +544,8 @@ static class Engine
         foreach (FieldInfo f in Fields(t)) d |= Deep(f.FieldType);
         return deepCache[t] = d;
     }
-    /// <summary>References into the cloned tree point at the clones; collections and the game's own
-    /// (or [Serializable]) class instances are copied; other references stay shared.</summary>
+    // References into the cloned tree point at the clones; collections and the game's own
+    // (or [Serializable]) class instances are copied; other references stay shared.
     static object CloneValue(object v, Dictionary<object, object> map)
     {
         if (v == null) return null;
@@ -635,8 +635,8 @@ public static class Input
     public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
 }
 
-/// <summary>Unity's JSON rules over System.Text.Json: public fields and [SerializeField] private ones,
-/// not [NonSerialized] ones nor properties.</summary>
+// Unity's JSON rules over System.Text.Json: public fields and [SerializeField] private ones,
+// not [NonSerialized] ones nor properties.
 public static class JsonUtility
 {
     static readonly JsonSerializerOptions plain = Make(false), pretty = Make(true);
