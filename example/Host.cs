@@ -115,17 +115,23 @@ public static class Host
         string piece = s == null ? "none" : string.Format(CultureInfo.InvariantCulture, "({0:0.#}, {1:0.#}) up {2}",
             s._transform.position.x, s._transform.position.z, s.currentUp);
         SaveData d = GM.inst.saveData;
-        return string.Format("board: {0} hole {1}, piece {2}, tiles laid {3}, moves {4}, hints {5}, undos {6}{7}",
+        Vector3 end = lm.currentHole.endPosition.position;
+        return string.Format("board: {0} hole {1}, piece {2}, end ({8:0}, {9:0}), tiles laid {3}, moves {4}, hints {5}, undos {6}{7}",
             lm.currentGameType, lm.currentHole.hole, piece, lm.placedItemsRenderers.Count, lm.moves.Count, d.hints,
-            d.hasUnlimited ? "unlimited" : d.undoes.ToString(), lm.currentHole.complete ? ", complete" : "");
+            d.hasUnlimited ? "unlimited" : d.undoes.ToString(), lm.currentHole.complete ? ", complete" : "", end.x, end.z);
     }
 
-    /// <summary>The UI texts whose value changed since the last call, one line each.</summary>
+    static UIContainer focused;
+
+    /// <summary>The panel that took focus and the UI texts whose value changed since the last call, one line each.</summary>
     public static List<string> ChangedTexts()
     {
         List<string> lines = new List<string>();
         if (Scene.Root == null)
             return lines;
+        if (focused != UIContainer.focused)
+            lines.Add("focus: " + (UIContainer.focused == null ? "game" : UIContainer.focused.name));
+        focused = UIContainer.focused;
         Dictionary<Text, string> now = new Dictionary<Text, string>();
         foreach (Text t in Scene.Root.GetComponentsInChildren<Text>(true))
         {

@@ -301,6 +301,15 @@ public static class Scene
         }
         Fill(daily.rewards, 1);
 
+        // The intro's four messages.
+        Panel_Intro intro = (Panel_Intro)singles[typeof(Panel_Intro)];
+        Fill(intro, 0);
+        for (int i = 0; i < intro.canvasMessages.Length; i++)
+        {
+            intro.canvasMessages[i].gameObject.AddComponent<Text>();
+            intro.canvasMessages[i].gameObject.AddComponent<LocalizationLabel>().stringID = "INTRO_" + (i + 1);
+        }
+
         Panel_SharePrompt share = (Panel_SharePrompt)singles[typeof(Panel_SharePrompt)];
         Fill(share, 0);
         Fill(Child(share.root.GetComponent<Transform>(), "Preview").AddComponent<UIPreviewGIF>(), 1);
@@ -317,6 +326,15 @@ public static class Scene
     {
         if (c == null || !filled.Add(c))
             return;
+        // A panel's parts sit under its root (so they show with it), but for its opening button.
+        Component under = c;
+        FieldInfo rootField = c.GetType().GetField("root");
+        if (rootField != null && rootField.FieldType == typeof(GameObject))
+        {
+            if (!(rootField.GetValue(c) is GameObject r && r != null))
+                rootField.SetValue(c, Child(c, "root"));
+            under = ((GameObject)rootField.GetValue(c)).transform;
+        }
         for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
         {
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -327,24 +345,29 @@ public static class Scene
                     continue;
                 object v = f.GetValue(c);
                 Type ft = f.FieldType;
+                Component parent = Outside.Contains(f.Name) ? c : under;
                 if (ft.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
                 {
                     if (v != null && ((Array)v).Length > 0)
                         continue;
                     Array a = Array.CreateInstance(ft.GetElementType(), 4);
                     for (int i = 0; i < a.Length; i++)
-                        a.SetValue(Make(c, ft.GetElementType(), f.Name + " " + i, depth), i);
+                        a.SetValue(Make(parent, ft.GetElementType(), f.Name + " " + i, depth), i);
                     f.SetValue(c, a);
                 }
                 else if (typeof(UnityEngine.Object).IsAssignableFrom(ft))
                 {
                     if (v is UnityEngine.Object o && o != null)
                         continue;
-                    f.SetValue(c, Make(c, ft, f.Name, depth));
+                    f.SetValue(c, Make(parent, ft, f.Name, depth));
                 }
             }
         }
     }
+
+    static readonly HashSet<string> Outside = new HashSet<string> { "settingButtonnCanvasGroup", "settingsButtonRect",
+        "settingsButtonKey", "buttonRoot", "iconBounce", "icon3S", "gamesButtonVisuals", "campaignButtonCanvasGroup",
+        "iconCampaign", "iconDaily" };
 
     static object Make(Component owner, Type t, string name, int depth)
     {
@@ -413,7 +436,7 @@ public static class Scene
         press.onClick.AddListener(lm.OnClicked_Undo);
         Clickables["Undo"] = undo;
 
-        foreach (Component c in singles.Values.ToList())
+        foreach (Component c in singles.Values.Where(c => !(c is LM)).ToList())
         {
             foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {

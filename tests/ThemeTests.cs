@@ -62,12 +62,13 @@ public class ThemeTests
     [Fact]
     public void TheLeaderboardFillsRowsWithTheOwnRowMarked()
     {
-        Game.Start(4);
+        // Scores are kept for the whole run, so this hole is above any other test's.
+        Game.Start(40);
         Game.Win();
         UILeaderboardScore own = Panel_Leaderboard.inst.rowRoot.GetComponentsInChildren<UILeaderboardScore>().Single();
         Assert.True(Panel_Leaderboard.inst.root.activeSelf);
         Assert.Equal("1", own.rank.text);
-        Assert.Equal("4", own.score.text);
+        Assert.Equal("40", own.score.text);
         Color c = ColorPalette.inst.current.colUIBack_NextHole;
         c.a = 0.85f;
         Assert.Equal(c, own.back.color);
