@@ -122,6 +122,7 @@ public static class Host
     }
 
     static UIContainer focused;
+    static Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
     /// <summary>The panel that took focus and the UI texts whose value changed since the last call, one line each.</summary>
     public static List<string> ChangedTexts()
@@ -132,6 +133,13 @@ public static class Host
         if (focused != UIContainer.focused)
             lines.Add("focus: " + (UIContainer.focused == null ? "game" : UIContainer.focused.name));
         focused = UIContainer.focused;
+        foreach (AudioSource a in Scene.Root.GetComponentsInChildren<AudioSource>(true))
+        {
+            heard.TryGetValue(a, out int n);
+            for (int i = n; i < a.played.Count; i++)
+                lines.Add("sound: " + a.played[i].name);
+            heard[a] = a.played.Count;
+        }
         Dictionary<Text, string> now = new Dictionary<Text, string>();
         foreach (Text t in Scene.Root.GetComponentsInChildren<Text>(true))
         {
