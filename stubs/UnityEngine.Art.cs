@@ -19,18 +19,30 @@ namespace UnityEngine
         Dictionary<string, Color> colors = new();
         Material() { }
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+        public Material(Material source) { shader = source.shader; name = source.name; colors = new(source.colors); }
         // The "_Color" property.
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) => colors[name] = value;
         public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : name == "_Color" ? Color.white : Color.clear;
     }
 
-    // Materials are shared: reading material gives the sharedMaterial object itself, no copy.
+    // As in Unity, reading material gives the renderer its own copy of the shared material the first
+    // time; a material set through material is the renderer's own. Clones share it until they read it.
     public class Renderer : Component
     {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Material, Renderer> owner = new();
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
+        public Material material
+        {
+            get
+            {
+                if (sharedMaterial != null && (!owner.TryGetValue(sharedMaterial, out Renderer r) || r != this))
+                    owner.AddOrUpdate(sharedMaterial = new Material(sharedMaterial), this);
+                return sharedMaterial;
+            }
+            set { sharedMaterial = value; if (value != null) owner.AddOrUpdate(value, this); }
+        }
     }
     public class MeshRenderer : Renderer { }
 

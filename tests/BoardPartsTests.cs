@@ -21,7 +21,7 @@ public class BoardPartsTests
         GroundPiece mid = Ground(c), fwd = Ground(c + Vector3.forward), right = Ground(c + Vector3.right),
             back = Ground(c + Vector3.back), left = Ground(c + Vector3.left);
         mid.Complete();
-        Assert.Same(mid.groundMaterialComplete, mid.groundRenderer.material);
+        Assert.Same(mid.groundMaterialComplete, mid.groundRenderer.sharedMaterial);
         Assert.True(fwd.setShadow && right.setShadow);
         Assert.Same(fwd.landMeshes[0], fwd.groundMesh.mesh);
         Assert.False(back.setShadow || left.setShadow);

@@ -111,7 +111,7 @@ public class PlayTests
         Assert.True(LM.inst.currentHole.complete);
         Assert.Same(UINextHole.inst, UIContainer.focused);
         Assert.True(UINextHole.inst.root.activeSelf);
-        Assert.All(LM.inst.currentHole.groundPieces, g => Assert.Same(g.groundMaterialComplete, g.groundRenderer.material));
+        Assert.All(LM.inst.currentHole.groundPieces, g => Assert.Same(g.groundMaterialComplete, g.groundRenderer.sharedMaterial));
         Game.Click("Next");
         Assert.Equal(3, Game.Save.hole);
         Assert.Equal(3, LM.inst.currentHole.hole);
