@@ -116,9 +116,9 @@ public static class Host
             s._transform.position.x, s._transform.position.z, s.currentUp);
         SaveData d = GM.inst.saveData;
         Vector3 end = lm.currentHole.endPosition.position;
-        return string.Format("board: {0} hole {1}, piece {2}, end ({8:0}, {9:0}), tiles laid {3}, moves {4}, hints {5}, undos {6}{7}",
+        return string.Format("board: {0} hole {1}, piece {2}, end ({8:0}, {9:0}), tiles laid {3}, moves {4}, hints {5}, undos {6}, theme {10}{7}",
             lm.currentGameType, lm.currentHole.hole, piece, lm.placedItemsRenderers.Count, lm.moves.Count, d.hints,
-            d.hasUnlimited ? "unlimited" : d.undoes.ToString(), lm.currentHole.complete ? ", complete" : "", end.x, end.z);
+            d.hasUnlimited ? "unlimited" : d.undoes.ToString(), lm.currentHole.complete ? ", complete" : "", end.x, end.z, ColorPalette.inst.selected);
     }
 
     static UIContainer focused;

@@ -291,16 +291,6 @@ public static class Scene
         board.rowPrefab = rowGo.AddComponent<UILeaderboardScore>();
         Fill(board.rowPrefab, 1);
 
-        Panel_Daily_Complete daily = (Panel_Daily_Complete)singles[typeof(Panel_Daily_Complete)];
-        daily.rewards = Child(daily, "Rewards").AddComponent<UIHintRewards>();
-        daily.rewards.rewardItems = new UIHintRewards_Item[5];
-        for (int i = 0; i < 5; i++)
-        {
-            daily.rewards.rewardItems[i] = Child(daily.rewards, "Reward " + i).AddComponent<UIHintRewards_Item>();
-            Fill(daily.rewards.rewardItems[i], 1);
-        }
-        Fill(daily.rewards, 1);
-
         // The intro's four messages.
         Panel_Intro intro = (Panel_Intro)singles[typeof(Panel_Intro)];
         Fill(intro, 0);
