@@ -495,7 +495,7 @@ static class Engine
         if (src == null)
         {
             var o = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-            map[original] = o; CopyFields(original, o, map); o.name = original.name + " (Clone)";
+            map[original] = o; CopyFields(original, o, map); o.name = original.name + "(Clone)";
             return (T)o;
         }
         var list = new List<GameObject>(); Tree(src, list);
@@ -508,7 +508,7 @@ static class Engine
         foreach (GameObject s in list) foreach (Component c in s.comps) if (!c.destroyed) CopyFields(c, map[c], map);
         foreach (GameObject s in list) if (s != src) { Transform k = ((GameObject)map[s]).tr, p = ((GameObject)map[s.tr.par.go]).tr; k.par = p; p.kids.Add(k); }
         var root = (GameObject)map[src];
-        root.name = src.name + " (Clone)";
+        root.name = src.name + "(Clone)";
         Transform rt = root.tr;
         if (pos.HasValue || parent == null || worldStays)
         {
