@@ -122,6 +122,7 @@ public static class Host
     }
 
     static UIContainer focused;
+    static string hintLine;
     static Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
     /// <summary>The panel that took focus and the UI texts whose value changed since the last call, one line each.</summary>
@@ -133,6 +134,12 @@ public static class Host
         if (focused != UIContainer.focused)
             lines.Add("focus: " + (UIContainer.focused == null ? "game" : UIContainer.focused.name));
         focused = UIContainer.focused;
+        // The hint tiles the player sees, in path order.
+        string hint = LM.inst == null || LM.inst.currentHole == null ? "" : string.Join(" ", LM.inst.currentHole.hintPieces
+            .Where(h => h != null && h.IsVisible()).Select(h => string.Format("({0:0}, {1:0})", h.transform.position.x, h.transform.position.z)));
+        if (hint != hintLine && hint != "")
+            lines.Add("hints shown: " + hint);
+        hintLine = hint;
         foreach (AudioSource a in Scene.Root.GetComponentsInChildren<AudioSource>(true))
         {
             heard.TryGetValue(a, out int n);
