@@ -33,8 +33,7 @@ public static class Scene
         cam.orthographicSize = 8f;
         cam.transform.position = new Vector3(0f, 20f, 0f);
         cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        Add<EventSystem>("EventSystem").gameObject.AddComponent<SprocketInputModule>();
-        singles[typeof(SprocketInputModule)] = Root.transform.Find("EventSystem").GetComponent<SprocketInputModule>();
+        singles[typeof(SprocketInputModule)] = Add<EventSystem>("EventSystem").gameObject.AddComponent<SprocketInputModule>();
 
         ColorPalette palette = Add<ColorPalette>("ColorPalette");
         palette.palettes = new List<Palette> { MakePalette(0.2f), MakePalette(0.6f), MakePalette(0.9f) };
@@ -54,10 +53,6 @@ public static class Scene
         foreach (Component c in singles.Values.ToList())
             Fill(c, 0);
         WireButtons();
-        // Panels start hidden; they show their root when opened.
-        foreach (Component c in singles.Values)
-            if (c.GetType().GetField("root")?.GetValue(c) is GameObject root)
-                root.SetActive(false);
 
         Root.SetActive(true);
         return Root;
@@ -67,9 +62,7 @@ public static class Scene
 
     static Component Add(Type t, string name)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(Root.transform, false);
-        Component c = go.AddComponent(t);
+        Component c = Child(Root.transform, name).AddComponent(t);
         singles[t] = c;
         return c;
     }
@@ -124,12 +117,10 @@ public static class Scene
 
         HintTile hint = Child(prefabs.transform, "HintTile").AddComponent<HintTile>();
         hint._transform = hint.transform;
-        GameObject visual = new GameObject("Visual");
-        visual.transform.SetParent(hint.transform, false);
+        GameObject visual = Child(hint, "Visual", false);
         hint.hintTransform = visual.transform;
         hint.hintVisual = visual.AddComponent<MeshRenderer>();
         hint.hintVisual.material = Mat("Hint");
-        visual.SetActive(false);
         lm.hintTilePrefab = hint;
 
         BonusPointsTile bonus = Child(prefabs.transform, "BonusTile").AddComponent<BonusPointsTile>();
@@ -142,10 +133,8 @@ public static class Scene
         hole.endPosition = Tile(hole, "End");
         lm.holePrefab = hole;
 
-        GameObject marker = new GameObject("Possible Move");
-        marker.transform.SetParent(lm.transform, false);
+        GameObject marker = Child(lm, "Possible Move", false);
         marker.AddComponent<MeshRenderer>().material = Mat("Possible Move");
-        marker.SetActive(false);
         lm.possibleMoves = new List<Transform> { marker.transform };
 
         GameObject slots = Child(lm, "Slots");
@@ -153,7 +142,7 @@ public static class Scene
         lm.hintSlotNumbers = new UIHintNumber[3];
         for (int i = 0; i < 3; i++)
         {
-            Slot s = Child(slots.GetComponent<Transform>(), "Slot " + (i + 1)).AddComponent<Slot>();
+            Slot s = Child(slots.transform, "Slot " + (i + 1)).AddComponent<Slot>();
             s.transform.position = new Vector3(-3f + 3f * i, 0f, -6f);
             lm.paletteSlots[i] = s;
             UIHintNumber n = Child(s, "Hint Number").AddComponent<UIHintNumber>();
@@ -187,36 +176,29 @@ public static class Scene
     /// </summary>
     static Shape Cube(GameObject parent)
     {
-        GameObject go = new GameObject("Cube");
-        go.transform.SetParent(parent.transform, false);
+        GameObject go = Child(parent.transform, "Cube");
         Shape s = go.AddComponent<Shape>();
         s._transform = go.transform;
         s._collider = go.AddComponent<BoxCollider>();
         s._collider.size = Vector3.one;
         s.paletteCollider = s._collider;
-        s.internalFacesRoot = new GameObject("Inner").transform;
-        s.internalFacesRoot.SetParent(go.transform, false);
-        s.externalFacesRoot = new GameObject("Outer").transform;
-        s.externalFacesRoot.SetParent(go.transform, false);
+        s.internalFacesRoot = Child(go.transform, "Inner").transform;
+        s.externalFacesRoot = Child(go.transform, "Outer").transform;
         s.internalMaterial = Mat("Piece Inner");
         s.externalMaterial = Mat("Piece Outer");
-        s.shapeType = default;
         s.minimumHole = 1;
         List<Side> sides = new List<Side>();
         foreach ((FaceType face, Vector3 dir) in Faces)
         {
             Side side = new Side { face = face, attached = true };
-            GameObject tile = new GameObject("Tile " + face);
-            tile.transform.SetParent(s.externalFacesRoot, false);
+            GameObject tile = Child(s.externalFacesRoot, "Tile " + face);
             tile.transform.localPosition = dir * 0.5f;
             tile.AddComponent<MeshRenderer>().material = s.externalMaterial;
-            GameObject inner = new GameObject("Inner " + face);
-            inner.transform.SetParent(s.internalFacesRoot, false);
+            GameObject inner = Child(s.internalFacesRoot, "Inner " + face);
             inner.transform.localPosition = dir * 0.5f;
             inner.transform.localRotation = Quaternion.LookRotation(-dir, dir == Vector3.up || dir == Vector3.down ? Vector3.forward : Vector3.up);
             inner.AddComponent<MeshRenderer>().material = s.internalMaterial;
-            GameObject place = new GameObject("Place " + face);
-            place.transform.SetParent(go.transform, false);
+            GameObject place = Child(go.transform, "Place " + face);
             place.transform.localPosition = dir * 0.5f;
             side.detachFaces = new List<Transform> { tile.transform };
             side.reverseFaces = new List<Transform> { inner.transform };
@@ -284,7 +266,7 @@ public static class Scene
         }
 
         Panel_Leaderboard board = (Panel_Leaderboard)singles[typeof(Panel_Leaderboard)];
-        board.root = Child(board, "root");
+        board.root = Child(board, "root", false);
         board.canvasGroup = board.root.AddComponent<CanvasGroup>();
         board.rowRoot = Child(board.root.transform, "Rows").AddComponent<RectTransform>();
         GameObject rowGo = Child(board, "Row Prefab", false);
@@ -302,7 +284,7 @@ public static class Scene
 
         Panel_SharePrompt share = (Panel_SharePrompt)singles[typeof(Panel_SharePrompt)];
         Fill(share, 0);
-        Fill(Child(share.root.GetComponent<Transform>(), "Preview").AddComponent<UIPreviewGIF>(), 1);
+        Fill(Child(share.root.transform, "Preview").AddComponent<UIPreviewGIF>(), 1);
     }
 
     static readonly HashSet<Type> Board = new HashSet<Type> { typeof(Shape), typeof(Hole), typeof(Slot), typeof(GroundPiece),
@@ -322,7 +304,7 @@ public static class Scene
         if (rootField != null && rootField.FieldType == typeof(GameObject))
         {
             if (!(rootField.GetValue(c) is GameObject r && r != null))
-                rootField.SetValue(c, Child(c, "root"));
+                rootField.SetValue(c, Child(c, "root", false)); // panels start hidden
             under = ((GameObject)rootField.GetValue(c)).transform;
         }
         for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
