@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -501,16 +500,6 @@ public class LM : MonoBehaviour
             || pieceInPlay.isMoving || pieceInPlay.isRolling;
     }
 
-    bool PointerOverUI()
-    {
-        if (EventSystem.current == null) return false;
-        PointerEventData e = new PointerEventData(EventSystem.current);
-        e.position = Input.mousePosition;
-        List<RaycastResult> hits = new List<RaycastResult>();
-        EventSystem.current.RaycastAll(e, hits);
-        return hits.Count > 0;
-    }
-
     void Update()
     {
         if (state != LMState.Hole || pieceInPlay == null)
@@ -530,7 +519,7 @@ public class LM : MonoBehaviour
 
         if (Input.GetMouseButtonDown(0))
         {
-            pressed = free && !PointerOverUI();
+            pressed = free && SprocketInputModule.inst.RaycastPointer() == null;
             pressPos = Input.mousePosition;
             rolled = refused = false;
             dragDir = ShapeMoveDirection.None;

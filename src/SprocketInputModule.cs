@@ -55,7 +55,8 @@ public class SprocketInputModule : BaseInputModule
         }
     }
 
-    GameObject RaycastPointer()
+    /// <summary>The UI object under the pointer, or null.</summary>
+    public GameObject RaycastPointer()
     {
         pointer = new PointerEventData(EventSystem.current);
         pointer.position = Input.mousePosition;
