@@ -114,6 +114,10 @@ public static class Scene
         ground.groundMesh = ground.gameObject.AddComponent<MeshFilter>();
         ground.landMeshes = new[] { new Mesh(), new Mesh() };
         lm.groundPrefab = ground;
+        // The themes recolour the ground's own materials.
+        UIColorPaletteSwitcher colours = (UIColorPaletteSwitcher)singles[typeof(UIColorPaletteSwitcher)];
+        colours.landMaterials = new[] { ground.groundMaterial };
+        colours.landMaterialComplete = ground.groundMaterialComplete;
 
         HintTile hint = Child(prefabs.transform, "HintTile").AddComponent<HintTile>();
         hint._transform = hint.transform;
@@ -255,10 +259,11 @@ public static class Scene
     {
         Panel_Themes themes = (Panel_Themes)singles[typeof(Panel_Themes)];
         themes.themeHoleUnlocks = new[] { 0, 5, 10 };
+        themes.root = Child(themes, "root", false);
         themes.buttons = new UIThemeButton[3];
         for (int i = 0; i < 3; i++)
         {
-            themes.buttons[i] = Child(themes, "Theme " + i).AddComponent<UIThemeButton>();
+            themes.buttons[i] = Child(themes.root.transform, "Theme " + i).AddComponent<UIThemeButton>();
             Fill(themes.buttons[i], 1);
             int index = i;
             themes.buttons[i].key.click.AddListener(() => themes.OnClicked_Theme(index));
@@ -282,9 +287,33 @@ public static class Scene
             intro.canvasMessages[i].gameObject.AddComponent<LocalizationLabel>().stringID = "INTRO_" + (i + 1);
         }
 
+        // What the score bar shows itself starts hidden; the reset text sits in its tutorial.
+        UIScore score = (UIScore)singles[typeof(UIScore)];
+        score.undoTutorial = Hidden(score, "undoTutorial");
+        score.hintTutorial = Hidden(score, "hintTutorial");
+        score.resetTutorial = Hidden(score, "resetTutorial");
+        score.canvasHint = Hidden(score, "canvasHint");
+        GameObject resetLabel = Child(score.resetTutorial, "resetLabel");
+        resetLabel.AddComponent<Text>();
+        score.resetLabel = resetLabel.AddComponent<LocalizationLabel>();
+
+        // Results and game over: the group the code switches sits on the panel's root.
+        UIDailyHole daily = (UIDailyHole)singles[typeof(UIDailyHole)];
+        daily.root = Child(daily, "root", false);
+        daily._canvasGroup = daily.root.AddComponent<CanvasGroup>();
+        UIGameOver over = (UIGameOver)singles[typeof(UIGameOver)];
+        over.canvasGroup = over.gameObject.AddComponent<CanvasGroup>();
+
         Panel_SharePrompt share = (Panel_SharePrompt)singles[typeof(Panel_SharePrompt)];
         Fill(share, 0);
         Fill(Child(share.root.transform, "Preview").AddComponent<UIPreviewGIF>(), 1);
+    }
+
+    static CanvasGroup Hidden(Component parent, string name)
+    {
+        CanvasGroup g = Child(parent, name, false).AddComponent<CanvasGroup>();
+        g.alpha = 0f;
+        return g;
     }
 
     static readonly HashSet<Type> Board = new HashSet<Type> { typeof(Shape), typeof(Hole), typeof(Slot), typeof(GroundPiece),
@@ -390,6 +419,23 @@ public static class Scene
         UINextHole next = (UINextHole)singles[typeof(UINextHole)];
         Panel_BuyUndos shop = (Panel_BuyUndos)singles[typeof(Panel_BuyUndos)];
         Panel_MoreGames more = (Panel_MoreGames)singles[typeof(Panel_MoreGames)];
+        Panel_Settings settings = (Panel_Settings)singles[typeof(Panel_Settings)];
+        UIDailyHole daily = (UIDailyHole)singles[typeof(UIDailyHole)];
+
+        // Each key sits in the group that the code switches for it.
+        Dictionary<string, Component> groups = new Dictionary<string, Component>
+        {
+            ["Next"] = next.canvasGroupNext, ["Share"] = next.canvasGroupShare,
+            ["Leaderboard"] = next.canvasGroupLeaderboard_Android, ["More Games"] = more.settingButtonnCanvasGroup,
+            ["Panel_Settings.OnClicked_Settings"] = settings.settingButtonnCanvasGroup,
+            ["Panel_Settings.OnClicked_CampaignDaily"] = settings.campaignButtonCanvasGroup,
+            ["UIDailyHole.OnClickedShare"] = daily.canvasGroupShare,
+            ["UIDailyHole.OnClickedLeaderboard"] = daily.canvasGroupLeaderboard_Android,
+        };
+        // The same button under its handler's name.
+        Clickables["UINextHole.OnClickedShare"] = next.buttonShare.gameObject;
+        Clickables["UINextHole.OnClickedLeaderboard"] = next.buttonLeaderboard.gameObject;
+        Clickables["Panel_MoreGames.OnClickedSettings"] = more.settingsButtonKey.gameObject;
 
         Key(next.buttonNext, "Next", lm.NextHole);
         Key(next.buttonReplay, "Replay", lm.ReplayHole);
@@ -418,15 +464,13 @@ public static class Scene
                 if (Clickables.ContainsKey(name))
                     continue;
                 // A panel's own buttons sit under its root, so they are only clickable while it shows.
-                Component parent = c is UIContainer_Fade f && f.root != null && !Openers.Contains(name) ? f.root.transform : c;
-                if (name == "Panel_Settings.OnClicked_CampaignDaily")
-                    parent = ((Panel_Settings)c).campaignButtonCanvasGroup;
+                Component parent = c.GetType().GetField("root")?.GetValue(c) is GameObject r && r != null ? r.transform : c;
                 Key(NewKey(parent, name), name, () => m.Invoke(c, null));
             }
         }
+        foreach (KeyValuePair<string, Component> g in groups)
+            Clickables[g.Key].transform.SetParent(g.Value.transform, false);
     }
-
-    static readonly HashSet<string> Openers = new HashSet<string> { "Panel_Settings.OnClicked_Settings", "Panel_MoreGames.OnClickedSettings" };
 
     static UIKey NewKey(Component parent, string name)
     {

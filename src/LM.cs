@@ -282,6 +282,8 @@ public class LM : MonoBehaviour
         SetMoves();
         UIScore.inst.SetIcon();
         UIScore.inst.UpdateScore();
+        // While the score bar still fades in, UpdateScore leaves the hint button as it was.
+        UIScore.inst.UpdateText_Hints();
     }
 
     /// <summary>The daily's seed: the same all day, another the next.</summary>
@@ -943,12 +945,13 @@ public class LM : MonoBehaviour
     }
 
     /// <summary>
-    /// The settings button at the bottom of the screen: off while a hole is built.
+    /// The settings and more-games buttons at the bottom of the screen: off while a hole is built.
     /// </summary>
     public void DisableBottomButtons(bool state)
     {
         CanvasGroup g = Panel_Settings.inst.settingButtonnCanvasGroup;
         g.interactable = g.blocksRaycasts = !state;
+        Panel_MoreGames.inst.ShowMoreGamesButton(!state);
     }
 
     public void SetLanguage(LanguageCode code)

@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// A clickable key. A pointer click or Return (while it is the focused key) invokes click unless the
-/// key is disabled or hidden. Disabled keys are dimmed through their CanvasGroup.
+/// key is disabled or hidden, or a CanvasGroup on it or above it is not interactable (as for a
+/// Selectable). Disabled keys are dimmed through their CanvasGroup.
 /// </summary>
 public class UIKey : MonoBehaviour, IPointerClickHandler
 {
@@ -34,8 +35,19 @@ public class UIKey : MonoBehaviour, IPointerClickHandler
 
     public void Click()
     {
-        if (!disabled && enabled && gameObject.activeInHierarchy)
+        if (!disabled && enabled && gameObject.activeInHierarchy && GroupsAllowInteraction())
             click.Invoke();
+    }
+
+    bool GroupsAllowInteraction()
+    {
+        for (Transform t = transform; t != null; t = t.parent)
+        {
+            CanvasGroup g = t.GetComponent<CanvasGroup>();
+            if (g != null && g.enabled && !g.interactable)
+                return false;
+        }
+        return true;
     }
 
     public void OnPointerClick(PointerEventData eventData)

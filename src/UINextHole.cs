@@ -220,6 +220,13 @@ public sealed class UINextHole : UIContainer_Fade
         LM.inst.DisableBottomButtons(false);
     }
 
+    /// <summary>
+    /// Cancel input leaves the results open; the game closes them with ForceGoBack.
+    /// </summary>
+    public override void CancelInput()
+    {
+    }
+
     public void SetRateUs()
     {
         shouldRate = GM.inst.ShouldWeShowRateUs();

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Building a hole, rolling, placing, undo, the win and the next hole.</summary>
@@ -104,6 +105,25 @@ public class PlayTests
     }
 
     [Fact]
+    public void ADeadEndPlaysTheUndoTutorialAndThreeUndosShowTheResetText()
+    {
+        Game.Start(1);
+        Host.Drag(0, 300);
+        Host.Drag(300, 0);
+        Host.Drag(0, 300);
+        Host.Drag(0, 300);
+        Assert.Contains(SM.inst.tutorialSource.played, c => c.name == "TUTORIAL_4");
+        Assert.True(UIScore.inst.undoTutorial.gameObject.activeSelf);
+        for (int i = 0; i < 3; i++)
+            Game.Click("Undo");
+        Text reset = UIScore.inst.resetLabel.GetComponent<Text>();
+        Assert.True(reset.gameObject.activeInHierarchy);
+        Assert.Equal("Hold undo to take back\nevery move", reset.text);
+        LM.inst.SetLanguage(LanguageCode.RU);
+        Assert.StartsWith("Удерживайте", reset.text);
+    }
+
+    [Fact]
     public void ReachingTheEndOpensTheResultsAndNextBuildsTheNextHole()
     {
         Game.Start(2);
@@ -112,6 +132,9 @@ public class PlayTests
         Assert.Same(UINextHole.inst, UIContainer.focused);
         Assert.True(UINextHole.inst.root.activeSelf);
         Assert.All(LM.inst.currentHole.groundPieces, g => Assert.Same(g.groundMaterialComplete, g.groundRenderer.sharedMaterial));
+        // Escape leaves the results open; the game closes them.
+        Host.Key(KeyCode.Escape);
+        Assert.Same(UINextHole.inst, UIContainer.focused);
         Game.Click("Next");
         Assert.Equal(3, Game.Save.hole);
         Assert.Equal(3, LM.inst.currentHole.hole);

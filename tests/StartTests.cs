@@ -26,11 +26,19 @@ public class StartTests
     public void IntroEndsOnATapClearsShowIntroAndSaves()
     {
         Game.Start(save: false);
-        Host.Wait(8);
+        // The bottom buttons are off during the intro.
+        Host.Wait(3);
+        Game.Click("Panel_Settings.OnClicked_Settings");
+        Game.Click("More Games");
+        Assert.False(Panel_Settings.inst.settingsOpen);
+        Assert.False(Panel_MoreGames.inst.moreGamesOpen);
+        Host.Wait(5);
         Assert.Null(LM.inst.currentHole);
         Host.TapScreen(new Vector3(500, 500, 0));
         Assert.False(Panel_Intro.inst.isOpen);
         Assert.Equal(1, LM.inst.currentHole.hole);
+        Game.Roll(ShapeMoveDirection.Forward);
+        Assert.Single(LM.inst.moves);
         Assert.False(JsonUtility.FromJson<SaveData>(File.ReadAllText(Path.Combine(Game.Dir, "save.json"))).showIntro);
     }
 
@@ -54,9 +62,14 @@ public class StartTests
     }
 
     [Fact]
-    public void BlockInputStopsAClick()
+    public void BlockInputOrAGroupThatIsOffStopsAClick()
     {
         Game.Start(2);
+        // Game over's Reset is not interactable while its panel is hidden.
+        LM lm = LM.inst;
+        Game.Click("UIGameOver.OnClicked_Reset");
+        Host.Wait(2);
+        Assert.Same(lm, LM.inst);
         Panel_PleaseWait.inst.ShowWait(2f);
         Host.Frames(2);
         Game.Click("Panel_Settings.OnClicked_Settings");

@@ -42,6 +42,7 @@ public class ThemeTests
         Assert.Equal(p.colPieceInner, Game.Piece.internalMaterial.color);
         Assert.Equal(p.colUIBack_Corners, UIColorPaletteSwitcher.inst.corners[0].color);
         Assert.Equal(p.colPlacement, LM.inst.possibleMoveColor);
+        Assert.Equal(p.colGradientTop, LM.inst.currentHole.groundPieces[0].groundRenderer.sharedMaterial.color);
     }
 
     [Fact]
