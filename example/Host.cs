@@ -1,6 +1,6 @@
 // The host: plays Unity's part. It builds the scene, steps frames at a fixed 1/60 s, passes the
 // player's input on (keys, drags, taps on the board, clicks on the UI) and reports what the player
-// would see: the Debug.Log lines (printed by the engine stand-in), the UI texts that changed and a
+// would see: the Debug.Log lines (printed by the engine stand-in), the texts that changed and a
 // board line.
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public static class Host
 {
     public const float Frame = 1f / 60f;
-    static Dictionary<Text, string> texts = new Dictionary<Text, string>();
+    static Dictionary<Component, string> texts = new Dictionary<Component, string>();
 
     public static void Start()
     {
@@ -125,7 +125,7 @@ public static class Host
     static string hintLine;
     static Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
 
-    /// <summary>The panel that took focus and the UI texts whose value changed since the last call, one line each.</summary>
+    /// <summary>The panel that took focus, the sounds, the hints shown and the texts whose value changed since the last call, one line each.</summary>
     public static List<string> ChangedTexts()
     {
         List<string> lines = new List<string>();
@@ -147,12 +147,14 @@ public static class Host
                 lines.Add("sound: " + a.played[i].name);
             heard[a] = a.played.Count;
         }
-        Dictionary<Text, string> now = new Dictionary<Text, string>();
-        foreach (Text t in Scene.Root.GetComponentsInChildren<Text>(true))
+        // UI texts and the text meshes in the world (the slots' hint numbers).
+        Dictionary<Component, string> now = new Dictionary<Component, string>();
+        foreach (Component t in Scene.Root.GetComponentsInChildren<Text>(true).Concat<Component>(Scene.Root.GetComponentsInChildren<TextMesh>(true)))
         {
-            now[t] = t.text;
-            if (!string.IsNullOrEmpty(t.text) && (!texts.TryGetValue(t, out string old) || old != t.text) && t.gameObject.activeInHierarchy)
-                lines.Add("text " + Path(t.transform) + ": " + t.text.Replace("\n", " "));
+            string s = t is Text ui ? ui.text : ((TextMesh)t).text;
+            now[t] = s;
+            if (!string.IsNullOrEmpty(s) && (!texts.TryGetValue(t, out string old) || old != s) && t.gameObject.activeInHierarchy)
+                lines.Add("text " + Path(t.transform) + ": " + s.Replace("\n", " "));
         }
         texts = now;
         return lines;

@@ -26,6 +26,7 @@ public class ShopTests
         UIHintNumber n = LM.inst.hintSlotNumbers[h.hintSlotOrder[1]];
         Assert.True(n.gameObject.activeSelf);
         Assert.Equal("2", n.number.text);
+        Assert.Contains(Host.ChangedTexts(), l => l.EndsWith("Hint Number: 2"));
         // Each group keeps its own shade.
         Host.Wait(1);
         Assert.Equal(0.3f, h.shapeHints[0][0].hintVisual.material.GetColor("_Color").a, 3);
