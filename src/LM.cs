@@ -110,6 +110,8 @@ public class LM : MonoBehaviour
         yield return BuildHole();
         _logo.alphaTo(1f, 0f);
         UIScore.inst.ShowUI(true);
+        // The score bar still fades in, so UpdateScore left the hint button as it was.
+        UIScore.inst.UpdateText_Hints();
     }
 
     #region BUILDING
@@ -282,8 +284,6 @@ public class LM : MonoBehaviour
         SetMoves();
         UIScore.inst.SetIcon();
         UIScore.inst.UpdateScore();
-        // While the score bar still fades in, UpdateScore leaves the hint button as it was.
-        UIScore.inst.UpdateText_Hints();
     }
 
     /// <summary>The daily's seed: the same all day, another the next.</summary>
