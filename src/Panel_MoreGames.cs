@@ -19,7 +19,7 @@ public sealed class Panel_MoreGames : UIContainer_Fade
     public RectTransform buttonRoot;
 	public CanvasGroup[] gamesButtonVisuals;
 
-    private bool currentShow = true;
+    private bool currentShow = false;
 
 	#region LIFECYCLE
 

@@ -20,6 +20,8 @@ public class StartTests
         Assert.Equal(2, Game.Save.hints);
         Assert.False(Panel_Intro.inst.isOpen);
         Assert.Equal("Hole 3", UIScore.inst.level.text);
+        Host.Wait(1);
+        Assert.Equal(new Vector2(0f, -10f), Panel_MoreGames.inst.buttonRoot.anchoredPosition);
     }
 
     [Fact]
