@@ -121,6 +121,8 @@ public class UIDailyHole : MonoBehaviour {
 	}
 
 	public void Show(bool state) {
+		// A fade still running would fight the new one.
+		StopAllCoroutines();
 		StartCoroutine(FadeNow(state));
 	}
 

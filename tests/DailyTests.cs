@@ -64,6 +64,12 @@ public class DailyTests
         SwitchGameType();
         Assert.Equal(GameType.Campaign, LM.inst.currentGameType);
         Assert.Equal(6, LM.inst.currentHole.hole);
+        // A hide before the show's fade ends still hides.
+        UIDailyHole.inst.Show(true);
+        Host.Frames(5);
+        UIDailyHole.inst.Show(false);
+        Host.Wait(2);
+        Assert.Equal(0f, UIDailyHole.inst._canvasGroup.alpha);
     }
 
     [Fact]
