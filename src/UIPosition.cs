@@ -24,18 +24,16 @@ public class UIPosition : MonoBehaviour
     {
         if (target == null)
             return;
-        // pos is refreshed only while the target sits below 0.6 world height; above that the
-        // previous x is kept.
+        // pos is refreshed (with the x offset) only while the target sits below 0.6 world height;
+        // above that the previous x is kept.
         if (target.position.y < 0.6f)
         {
             pos = target.position;
             pos.y = 0.0f;
+            pos.x = pos.x + _offsetWorld.x;
         }
 
         pos.y = _offsetWorld.y;
-        // The x offset is added to the stored pos each frame, so while the target stays at 0.6 or
-        // higher it accumulates.
-        pos.x = pos.x + _offsetWorld.x;
 
         // Get 2D screen space of world position target
         p = _camera.WorldToScreenPoint(pos);

@@ -50,6 +50,23 @@ public class BoardPartsTests
     }
 
     [Fact]
+    public void APointerOverARaisedTargetKeepsItsPlaceWithAnOffset()
+    {
+        Game.Start(2);
+        UIPosition p = Panel_Tutorial.inst.pointer;
+        Transform raised = new GameObject("raised").transform;
+        raised.position = new Vector3(0, 0.2f, 0);
+        p._offsetWorld = new Vector2(1f, 0f);
+        Panel_Tutorial.inst.ShowTutoral_Hole2_End(true, raised);
+        Host.Frames(2);
+        raised.position = new Vector3(0, 1f, 0);
+        Host.Frames(1);
+        Vector3 at = p._rect.position;
+        Host.Frames(5);
+        Assert.Equal(at, p._rect.position);
+    }
+
+    [Fact]
     public void RewardItemLabelsAndColoursFollowDayAndState()
     {
         Game.Start();
