@@ -82,16 +82,18 @@ public class UIColorPaletteSwitcher : MonoBehaviour {
 			bonus_back[1].color = ColorPalette.inst.current.colUIBack_Bonus;
 			nextHole_back.color = dailyHole_back.color = ColorPalette.inst.current.colUIBack_NextHole;
 			
-			LM.inst.possibleMoveColor = ColorPalette.inst.current.colPlacement;
-			LM.inst.possibleDestinationColor = ColorPalette.inst.current.colDestination;
+			if(LM.inst != null) {
+				LM.inst.possibleMoveColor = ColorPalette.inst.current.colPlacement;
+				LM.inst.possibleDestinationColor = ColorPalette.inst.current.colDestination;
+			}
 			for(int i = 0; i < score_middle.Length; i++) {
 				// Score middle takes the start colour at 80% opacity, e.g. start (0.2, 0.4, 0.6)
 				// becomes (0.2, 0.4, 0.6, 0.8).
 				score_middle[i].color = new Color(ColorPalette.inst.current.colStart.r, ColorPalette.inst.current.colStart.g, ColorPalette.inst.current.colStart.b, 0.8f);
 			}
 			
-			// This branch also runs when LM.inst is null, and then these LM.inst lines throw.
-			for(int i = 0; i < LM.inst.currentHoles.Count; i++) {
+			// This branch also runs when LM.inst is null; then there are no holes to recolour.
+			for(int i = 0; LM.inst != null && i < LM.inst.currentHoles.Count; i++) {
 				LM.inst.currentHoles[i].SetStartEndColours();
 			}
 			
