@@ -55,7 +55,7 @@ public class HintTile : MonoBehaviour
 		Color c = ColorPalette.inst.current.colUIBack_Corners;
 		if(shapeNum == 0)
 		{
-			c.a = 0.2f;
+			c.a = 0.3f;
 		}
 		else if(shapeNum == 1)
 		{
@@ -63,7 +63,7 @@ public class HintTile : MonoBehaviour
 		}
 		else 
 		{
-			c.a = 0.6f;
+			c.a = 0.5f;
 		}
 
 		hintColor = hintColorOff = c;

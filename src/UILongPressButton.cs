@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
  
-public sealed class UILongPressButton : Button, IPointerDownHandler, IPointerUpHandler {
+public sealed class UILongPressButton : Button, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler {
 	public bool _pressed;
 	
     /// <summary>

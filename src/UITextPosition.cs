@@ -51,9 +51,9 @@ public class UITextPosition : MonoBehaviour
     {
         _rect.anchoredPosition = RectTransformUtility.WorldToScreenPoint(_camera, worldTarget);
 
-        // Scale target depends on frame time, e.g. size 12 at 60 fps gives 1 - 4 * 0.083 = 0.67,
-        // clamped to 0.7. At size 8 or below it is 1.
-        float scaleVal = Mathf.Clamp(1f - ((_camera.orthographicSize - 8f) * (Time.deltaTime * 5f)), 0.7f, 1f);
+        // Scale target follows the zoom, e.g. size 12 gives 1 - 4 * 0.083 = 0.67, clamped to 0.7.
+        // At size 8 or below it is 1.
+        float scaleVal = Mathf.Clamp(1f - ((_camera.orthographicSize - 8f) * (5f / 60f)), 0.7f, 1f);
         // Lerping by deltaTime eases the scale over roughly a second rather than snapping.
         _rect.localScale = Vector3.Lerp(_rect.localScale, new Vector3(scaleVal, scaleVal, scaleVal), Time.deltaTime);
     }
