@@ -973,7 +973,7 @@ public class LM : MonoBehaviour
     /// <summary>
     /// Whether this hole was recorded, so a GIF can be shared.
     /// </summary>
-    public bool SaveGameTypeGifType()
+    public bool HasGifRecording()
     {
         return recorder2 != null && recorder2.snapshots.Count > 0;
     }

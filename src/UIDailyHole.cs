@@ -55,7 +55,7 @@ public class UIDailyHole : MonoBehaviour {
 		// Input stays off during the fade and turns on only once a fade in ends.
 		_canvasGroup.interactable = false;
 
-		bool showShare = LM.inst.SaveGameTypeGifType();
+		bool showShare = LM.inst.HasGifRecording();
 		canvasGroupShare.alpha = showShare ? 1:0;
 		canvasGroupShare.blocksRaycasts = showShare;
 		canvasGroupShare.interactable = showShare;

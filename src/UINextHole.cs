@@ -230,8 +230,8 @@ public sealed class UINextHole : UIContainer_Fade
     public void SetRateUs()
     {
         shouldRate = GM.inst.ShouldWeShowRateUs();
-        // GIFs apply only from hole 7 on, and only when the save game type allows them.
-        bool haveGifs = (LM.inst.currentHole.hole > 6 && LM.inst.SaveGameTypeGifType());
+        // GIFs apply only from hole 7 on, and only when the hole was recorded.
+        bool haveGifs = (LM.inst.currentHole.hole > 6 && LM.inst.HasGifRecording());
         rateRect.anchoredPosition = new Vector2(0, haveGifs ? -290 : -280);
         // With rate-us showing, content moves up by 42 when GIFs apply or by 70 otherwise, leaving
         // room for the rate row.
@@ -247,7 +247,7 @@ public sealed class UINextHole : UIContainer_Fade
     /// </summary>
     public void SetupButtons(bool doLeaderboards = true)
     {
-        bool haveGifs = (LM.inst.currentHole.hole > 6 && LM.inst.SaveGameTypeGifType());
+        bool haveGifs = (LM.inst.currentHole.hole > 6 && LM.inst.HasGifRecording());
         buttonShare.SetDisabled(!haveGifs);
         imagePlayBounce.SetActive(LM.inst.currentHole.hole < 3);
         // The share bounce plays its sound only on hole 7, the first hole where sharing appears.
