@@ -76,7 +76,7 @@ public class GroundPiece : MonoBehaviour
 		RaycastHit hit;
 		// The ray starts at height 1 and reaches 2 units down, so it finds ground colliders
 		// between y = 1 and y = -1. Trigger colliders count too.
-		if(Physics.Raycast(new Vector3(location.x, 1, location.z), -Vector3.up, out hit, 2.0f, (int)LM.inst.groundMask, QueryTriggerInteraction.Collide))
+		if(Physics.Raycast(new Vector3(location.x, 1, location.z), -Vector3.up, out hit, 2.0f, LM.inst.groundMask, QueryTriggerInteraction.Collide))
 		{
 			worker = hit.collider.GetComponent<GroundPiece>();
 		}

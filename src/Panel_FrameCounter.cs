@@ -17,10 +17,9 @@ public class Panel_FrameCounter : MonoBehaviour
 
     private void Update()
     {
-        bool tempShow = true;
-        if (_root.activeSelf != tempShow)
+        if (!_root.activeSelf)
         {
-            _root.SetActive(tempShow);
+            _root.SetActive(true);
         }
 
         if(Time.unscaledTime > nextUpdate && _root.activeInHierarchy)

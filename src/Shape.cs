@@ -91,8 +91,6 @@ public class Shape : MonoBehaviour
 
     public DirectionState GetDirectionState(ShapeMoveDirection moveDirection)
     {
-        DirectionState ds = new DirectionState();
-
         for (int i = 0; i < directionStates.Count; i++)
         {
             if (directionStates[i].moveDirection == moveDirection)
@@ -101,7 +99,7 @@ public class Shape : MonoBehaviour
             }
         }
 
-        return ds;
+        return new DirectionState();
 
     }
 
@@ -264,7 +262,7 @@ public class Shape : MonoBehaviour
                 }
             }
 
-            _centralPos /= (float)lastDetatched.Count;
+            _centralPos /= lastDetatched.Count;
         }
     }
 
@@ -618,7 +616,7 @@ public class Shape : MonoBehaviour
             }
         }
         unfolds++;
-        currentAngle = (90);
+        currentAngle = 90;
         LM.inst.worldPivot.localEulerAngles = new Vector3(currentAngle, LM.inst.worldPivot.localEulerAngles.y, 0);
 
         _transform.SetParent(null);
@@ -843,7 +841,6 @@ public class Shape : MonoBehaviour
     public void ReAttatchSide(FaceType f)
     {
         Side s = GetSideFromFace(f);
-        Side s2 = GetSideFromFace(GetOpposite(f));
 
         for (int i = 0; i < sides.Length; i++)
         {
@@ -1450,7 +1447,6 @@ public class Shape : MonoBehaviour
     /// </summary>
     public bool CheckPlacement(Vector3 groundPos, Vector3 distancePoint, ref Vector3 offset)
     {
-        bool valid = true;
         checks = GetSideFromFace(GetOpposite(currentUp)).placement;
 
         if (checks == null || checks.Count == 0)
@@ -1470,8 +1466,7 @@ public class Shape : MonoBehaviour
             {
                 continue;
             }
-            Vector3 pos = checks[i].position;
-            pos = groundPos + (_transform.position - checks[i].position);
+            Vector3 pos = groundPos + (_transform.position - checks[i].position);
             pos.y = 0;
             float d = Vector3.Distance(distancePoint, pos);
             if (d < dist)
@@ -1506,7 +1501,7 @@ public class Shape : MonoBehaviour
         offset = _transform.position - focus.position;
         offset.y = 0;
 
-        return valid;
+        return true;
     }
 
     public float GetMaxBoundsExtents()

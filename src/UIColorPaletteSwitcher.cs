@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -161,10 +162,8 @@ public class UIColorPaletteSwitcher : MonoBehaviour {
 		}
 		
 		if(LM.inst != null && LM.inst.currentHole != null) {
-			Color cNH = ColorPalette.inst.current.colUIBack_Corners;
-			cNH.a = 0.2f;
 			// Hint tiles and slot numbers are recoloured only while a hole is loaded.
-			foreach(System.Collections.Generic.KeyValuePair<int, System.Collections.Generic.List<HintTile>> item in LM.inst.currentHole.shapeHints) {
+			foreach(KeyValuePair<int, List<HintTile>> item in LM.inst.currentHole.shapeHints) {
 				for(int i = 0; i < item.Value.Count; i++) {
 					item.Value[i].Recolor();
 				}

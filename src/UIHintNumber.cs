@@ -15,7 +15,7 @@ public class UIHintNumber : MonoBehaviour {
 	/// to fully transparent off.
 	/// </summary>
 	public void Show(int num) {
-		number.text = num	.ToString();
+		number.text = num.ToString();
 		back.material.colorTo(0.5f, ColorPalette.inst.current.colUIBack_Corners, "_Color");
 		
 		if(uiBounce != null && uiBounce.shareBounceRenderer != null) {

@@ -16,8 +16,6 @@ public class UIHintRewards : MonoBehaviour {
 	/// </summary>
 	public void Populate(bool justFinished = false) {
 		award = justFinished;
-		// Get the current rewards
-		RewardState state = RewardState.Future; // Assume FUTURE
 		// Get the current streak
 		int currentStreak = GM.inst.saveData.GetCurrentDailyStreak() - 1;
 		// Get tomorrow's hints

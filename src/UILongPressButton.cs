@@ -26,7 +26,7 @@ public sealed class UILongPressButton : Button, IPointerDownHandler, IPointerUpH
         _pressed = false;
     }
  
-	public void OnPointerExit(UnityEngine.EventSystems.PointerEventData eventData) {
+	public void OnPointerExit(PointerEventData eventData) {
 		_pressed = false;
 	}
 	

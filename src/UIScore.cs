@@ -628,8 +628,7 @@ public sealed class UIScore : UIContainer
         // Button flash
         if (hintTutorial.alpha >= 0.1f && hintTutorial.gameObject.activeSelf)
         {
-            float tA = (Mathf.PingPong(Time.time * 2.5f, 1f) + 0.3f);
-            buttonHintFlahser.alpha = tA;
+            buttonHintFlahser.alpha = Mathf.PingPong(Time.time * 2.5f, 1f) + 0.3f;
         }
         else
         {
@@ -641,8 +640,7 @@ public sealed class UIScore : UIContainer
 
         if (undoTutorial.alpha >= 0.1f && undoTutorial.gameObject.activeSelf)
         {
-            float tA = (Mathf.PingPong(Time.time * 2.5f, 1f) + 0.3f);
-            buttonUndoFlahser.alpha = tA;
+            buttonUndoFlahser.alpha = Mathf.PingPong(Time.time * 2.5f, 1f) + 0.3f;
         }
         else
         {

@@ -12,7 +12,7 @@ public class UIThemeButton : MonoBehaviour {
 
 	public void Populate(int index) {
 		// Buttons stack 55 units apart, starting at y = -320 for index 0.
-		rectT.anchoredPosition = new Vector2(98+0, -320+(index*55));
+		rectT.anchoredPosition = new Vector2(98, -320+(index*55));
 		lockIcon.SetActive(false);
 		// The first theme is always unlocked when a palette exists.
 		if(index == 0) {
